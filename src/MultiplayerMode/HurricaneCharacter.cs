@@ -1,0 +1,61 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace MultiplayerMode
+{
+	/// <summary>
+	/// Nature unit whose skill deals area damage within 8 units of the first target's cached
+	/// position.
+	/// </summary>
+	public class HurricaneCharacter : NatureTypeCharacter
+	{
+		protected Collider2D[] _skillTargets;
+		protected float _skillRadius;
+		public LayerMask skillCastLayer;
+
+		protected override void SetUpCharacterData()
+		{
+			base.SetUpCharacterData ();
+			SetUpCharacterDataFromXml (7);
+			_attackFXCount = 2;
+			// The 100-slot buffer caps targets per cast, and the loop's upper bound is tied to it.
+			_skillTargets = new Collider2D[100];
+			_skillRadius = 8f;
+		}
+		
+		public override void DealSkillDamageAndEffectToFirstTarget ()
+		{
+			int satisfiedNum = Physics2D.OverlapCircleNonAlloc (_firstTargetPositionCache, _skillRadius, _skillTargets, skillCastLayer.value);
+			for(int i = 0, maxCount = Mathf.Min(satisfiedNum, 100); i < maxCount; ++i)
+			{
+				// Only the exact BoxCollider2D on a tagged character counts, so no unit is damaged
+				// twice.
+				if(_skillTargets[i].CompareTag("MagicalGirl") && _skillTargets[i].GetType().Equals(typeof(BoxCollider2D)))
+				{
+					BaseCharacter target = _skillTargets[i].GetComponent<BaseCharacter>();
+					if(target.IsEnemy(_owner) && target.myState != BaseCharacter.CharacterState.Retreat)
+					{
+						// Each enemy takes 1/20 of buffed damage, for example 100 / 20 = 5.
+						target.TakeDamage(_myGameObject, _type, (_attackDamage * _attackDamageBuff / 20));
+					}
+				}	
+			}
+		}
+
+		private void UNetVersion()
+		{
+		}
+		
+		public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+		{
+			bool result = default(bool);
+			bool flag = base.OnSerialize(writer, forceAll);
+			return result || flag;
+		}
+		
+		public override void OnDeserialize(NetworkReader reader, bool initialState)
+		{
+			base.OnDeserialize(reader, initialState);
+		}
+	}
+}

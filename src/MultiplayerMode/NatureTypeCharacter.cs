@@ -1,0 +1,40 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace MultiplayerMode
+{
+	/// <summary>
+	/// Nature element: strong against flame (9), weak to frost (2), neutral to nature and psychic
+	/// (5).
+	/// </summary>
+	public abstract class NatureTypeCharacter : BaseCharacter
+	{
+		protected override void SetUpCharacterData()
+		{
+			base.SetUpCharacterData();
+			_type = BaseCharacter.TypeName.Nature;
+			_flameResistance = 9;
+			_frostResistance = 2;
+			_natureResistance = 5;
+			_psychicResistance = 5;
+		}
+	
+
+		
+		private void UNetVersion()
+		{
+		}
+		
+		public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+		{
+			bool result = default(bool);
+			bool flag = base.OnSerialize(writer, forceAll);
+			return result || flag;
+		}
+		
+		public override void OnDeserialize(NetworkReader reader, bool initialState)
+		{
+			base.OnDeserialize(reader, initialState);
+		}
+	}
+}

@@ -1,0 +1,40 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace MultiplayerMode
+{
+	/// <summary>
+	/// Psychic element: weak to flame (2), strong against frost (9), neutral to nature and psychic
+	/// (5).
+	/// </summary>
+	public abstract class PsychicTypeCharacter : BaseCharacter
+	{
+		protected override void SetUpCharacterData()
+		{
+			base.SetUpCharacterData();
+			_type = BaseCharacter.TypeName.Psychic;
+			_flameResistance = 2;
+			_frostResistance = 9;
+			_natureResistance = 5;
+			_psychicResistance = 5;
+		}
+	
+
+		
+		private void UNetVersion()
+		{
+		}
+		
+		public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+		{
+			bool result = default(bool);
+			bool flag = base.OnSerialize(writer, forceAll);
+			return result || flag;
+		}
+		
+		public override void OnDeserialize(NetworkReader reader, bool initialState)
+		{
+			base.OnDeserialize(reader, initialState);
+		}
+	}
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace SinglePlayerMode
+{
+	public class FrozenCharacter:FrostTypeCharacter 
+	{
+		protected override void SetUpCharacterData()
+		{
+			base.SetUpCharacterData ();
+			
+			SetUpCharacterDataFromXml(3);
+			_attackFXCount = 2;
+		}
+
+		public override void  DealSkillDamageAndEffectToFirstTarget()
+		{
+			if (_firstTargetCache == null || _firstTargetCache != _firstTarget || _firstTargetCache.myState == CharacterState.Retreat)
+			{
+				return;
+			}
+			
+			// The debuff is applied before the 1/10 damage hit.
+			_firstTargetCache.FrozenEffectDebuff();
+			
+			_firstTargetCache.TakeDamage(_myGameObject, _type, (_attackDamage*_attackDamageBuff)/10, false);
+		}
+	}
+}
