@@ -86,7 +86,9 @@ public class ChallengeModeManager : MonoBehaviour {
 
     public void UpdateDifficultyLevel()
     {
-        _difficultyLevel = 0;
+        _difficultyLevel = _myChallengeModeDataArray.Length - 1;
+        _currentChallengeModeData = _myChallengeModeDataArray[_difficultyLevel];
+        _winsRequiredToBePromoted = 0;
         for (int i = 0, count = _myChallengeModeDataArray.Length; i < count; i++)
         {
             if (_myGameDataManager.currentPlayerProfile.challengeNetWins < _myChallengeModeDataArray[i].challengeNetWinsRequired)

@@ -69,3 +69,10 @@ public class HeroData
 		globalBuffDescriptionString = "HeroData_1_Global_Buff_Description";
 	}
 }
+
+public enum UnitType
+{
+	Flame,
+	Frost,
+	Nature
+}

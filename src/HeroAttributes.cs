@@ -37,3 +37,8 @@ public class HeroAttributes
 		skillCoolDown = 1f;
 	}
 }
+
+public enum HeroAttributesType
+{
+	LevelOne
+}

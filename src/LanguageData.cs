@@ -7,7 +7,7 @@ using System.Xml.Serialization;
 [XmlRoot("LanguageManager")]
 public class LanguageData
 {
-    [XmlEnum("CurrentLanguage")]
+    [XmlElement("CurrentLanguage")]
     public Language currentLanguage;
     [XmlArray("Translations")]
     [XmlArrayItem("Translation")]
@@ -135,4 +135,10 @@ public class LanguageData
 
         return deserializedGameData;
     }
+}
+
+public enum Language
+{
+    English,
+    Chinese
 }

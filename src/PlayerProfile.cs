@@ -320,3 +320,10 @@ public class PlayerProfile
 		}
 	}
 }
+
+public enum GameDifficulty
+{
+	easy,
+	normal,
+	hard
+}

@@ -226,3 +226,16 @@ public class BonusEntry
 		bonusInt = 1;
 	}
 }
+
+public enum StoryModeWinCondition
+{
+	occupyAllCrystalTrees,
+	occupyMoreThanHalfCrystalTrees,
+	occupyAtLeastOneCrystalTree
+}
+
+public enum BonusType
+{
+	Plus,
+	Add
+}
