@@ -324,6 +324,7 @@ public class MultiplayerMenuCanvasDisplay : MonoBehaviour {
             }
         }
         HostInfoDisplay go = Instantiate(hostInfoPrefab);
+        go.Init();
         go.transform.SetParent(availableGamePanelRectTransform, false);
         _pooledHostInfoDisplays.Add(go);
         return go;
@@ -378,7 +379,7 @@ public class MultiplayerMenuCanvasDisplay : MonoBehaviour {
         // Uses slot 0 as the host's lobby player to tell all clients to fade in. The scene change
         // waits for the fade-in duration.
         _myNetworkDiscovery.StopBroadcast();
-        (_myNetworkLobbyManager.lobbySlots[0] as NorvinixNetworkLobbyPlayer).CallRpcFadeInSceneLoadingScreen();
+        (_myNetworkLobbyManager.lobbySlots[0] as NorvinixNetworkLobbyPlayer).RpcFadeInSceneLoadingScreen();
         Invoke("DelayedStartGame", _mySceneLoadingCanvasDisplay.fadeInDuration);
         _myUISFXManager.AButtonIsClicked();
     }

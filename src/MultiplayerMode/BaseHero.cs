@@ -153,7 +153,7 @@ namespace MultiplayerMode{
 			//更新数值
 			SetUpDefensePencentage();
 			_moveSpeedBuffed = _moveSpeed * _moveSpeedBuff / 10;
-			_findMoveDirectionFrequency = 20/_moveSpeedBuffed;
+			_findMoveDirectionFrequency = 20f/_moveSpeedBuffed;
 			_attackSpeedBuffed = _attackSpeed / _attackSpeedBuff;
 			_circleCollider.radius = _attackRange + _attackRangeBuff;
 			//技能重置冷却时间

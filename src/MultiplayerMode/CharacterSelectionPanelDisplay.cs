@@ -223,7 +223,7 @@ namespace MultiplayerMode{
 
             // Confirm is only clickable at the exact count, so this is sent only for a valid
             // selection.
-            myPlayerController.CallCmdCharacterSelectionDone();
+            myPlayerController.CmdCharacterSelectionDone();
 
             _myUISFXManager.AButtonIsClicked();
         }

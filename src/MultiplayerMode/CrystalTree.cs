@@ -351,7 +351,7 @@ namespace MultiplayerMode
             {
               // A neutral tower goes only to the player who hit it first within the reserve
               // window; anyone else's damage is refunded so health stays at the capture threshold.
-              this.CallRpcOnOwnerChange((int)damageSourceOwner);
+              this.RpcOnOwnerChange((int)damageSourceOwner);
             }
             else
             {
@@ -360,7 +360,7 @@ namespace MultiplayerMode
           }
           else
           {
-            this.CallRpcOnOwnerChange((int)damageSourceOwner);
+            this.RpcOnOwnerChange((int)damageSourceOwner);
           }
         }
         else

@@ -11,7 +11,7 @@ namespace MultiplayerMode
 		protected override void SetUpCharacterData()
 		{
 			base.SetUpCharacterData();
-			_type = BaseCharacter.TypeName.Flame;
+			_type = TypeName.Flame;
 			_flameResistance = 5;
 			_frostResistance = 9;
 			_natureResistance = 2;

@@ -11,7 +11,7 @@ namespace MultiplayerMode
 		protected override void SetUpCharacterData()
 		{
 			base.SetUpCharacterData();
-			_type = BaseCharacter.TypeName.Frost;
+			_type = TypeName.Frost;
 			_flameResistance = 2;
 			_frostResistance = 5;
 			_natureResistance = 9;

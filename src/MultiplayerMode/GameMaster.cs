@@ -162,9 +162,9 @@ namespace MultiplayerMode
 			{
 				if (baseControllers[i])
 				{
-					baseControllers[i].CallRpcSetUpBaseController(i);
+					baseControllers[i].RpcSetUpBaseController(i);
 					if(baseControllers[i].GetType().Equals(typeof(PlayerController)))
-						((PlayerController)baseControllers[i]).CallRpcSetUpPlayerController();
+						((PlayerController)baseControllers[i]).RpcSetUpPlayerController();
 				}
 			}
 			
@@ -265,7 +265,7 @@ namespace MultiplayerMode
 					// can be picked.
 					int randomIndex = Random.Range(0, startCrystalTrees.Count);
 					CrystalTree tempCrystalTree = startCrystalTrees[randomIndex];
-					tempCrystalTree.CallRpcOnOwnerChange(i);
+					tempCrystalTree.RpcOnOwnerChange(i);
 					// Removing the chosen tree and up to eight neighbours keeps the next player
 					// from starting on or beside this territory.
 					for (int cnt = 0; cnt < CRYSTAL_TREE_DIRECTIONS; cnt++)
@@ -281,7 +281,7 @@ namespace MultiplayerMode
 			for (int i = 0; i < _maxPlayersNumber; i++)
 			{
 				if (baseControllers[i] && baseControllers[i].GetType().Equals(typeof(PlayerController)))
-					((PlayerController)baseControllers[i]).CallRpcStartCameraSetup();
+					((PlayerController)baseControllers[i]).RpcStartCameraSetup();
 			}
 			
 			yield return new WaitForSeconds(StaticVariables.networkDelayTime);
@@ -319,7 +319,7 @@ namespace MultiplayerMode
 			_secondsLeft = maxGameTimeInSecond;
 			_myHeadUpDisplay.UpdateCountDownTimerText(_secondsLeft);
 			InvokeRepeating("TimeCountDown", 1.0f, 1.0f);
-			localPlayerBaseController.CallCmdSummonHero();
+			localPlayerBaseController.CmdSummonHero();
 		}
 
 		[Server]

@@ -31,7 +31,7 @@ namespace MultiplayerMode
 		/// Flame damage is quartered before the base handling. Integer division rounds down, for
 		/// example 10 becomes 2 and 3 becomes 0.
 		/// </summary>
-		public override void TakeDamage (GameObject damageSource, BaseCharacter.TypeName attackType, int damage, bool ignoreDefense = false)
+		public override void TakeDamage (GameObject damageSource, TypeName attackType, int damage, bool ignoreDefense = false)
 		{
 			if(attackType == TypeName.Flame)
 			{

@@ -12,7 +12,7 @@ namespace MultiplayerMode
 		protected override void SetUpCharacterData()
 		{
 			base.SetUpCharacterData();
-			_type = BaseCharacter.TypeName.Nature;
+			_type = TypeName.Nature;
 			_flameResistance = 9;
 			_frostResistance = 2;
 			_natureResistance = 5;

@@ -1,4 +1,3 @@
-using MultiplayerMode.Types;
 using UnityEngine;
 
 namespace MultiplayerMode

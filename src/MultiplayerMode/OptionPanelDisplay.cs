@@ -90,7 +90,7 @@ namespace MultiplayerMode
             // sends it once.
             if (_myPanelController.ClosePanel())
             {
-                myPlayerController.CallCmdSurrender();
+                myPlayerController.CmdSurrender();
                 _cameraControl.isUsingScreenSpaceUI = false;
                 _myUISFXManager.AButtonIsClicked();
             }

@@ -139,7 +139,7 @@ namespace MultiplayerMode{
         public void ATargetCrystalTreeButtonIsClicked(int targetCrystalTreeIndex){
             // Requires a tree to be selected. The extra 0.5 seconds on the game time is passed on
             // with the command.
-            CallCmdChangeTargetCrystalTree(selectedCrystalTree.netId,targetCrystalTreeIndex,_gm.realGameTime+0.5f);
+            CmdChangeTargetCrystalTree(selectedCrystalTree.netId,targetCrystalTreeIndex,_gm.realGameTime+0.5f);
             _myUISFXManager.AButtonIsClicked();
         }
 
@@ -179,7 +179,7 @@ namespace MultiplayerMode{
             for(int x=0, y=selectedCrystalTree.myPortals.Count; x<y; x++){
                 // Portals already at level 3 are skipped, so no command is sent for them.
                 if(selectedCrystalTree.myPortals[x].myLevel<3){
-                    CallCmdSetUpForUpgradePortal(selectedCrystalTree.myPortals[x].netId);
+                    CmdSetUpForUpgradePortal(selectedCrystalTree.myPortals[x].netId);
                 }
             }
         }
@@ -193,7 +193,7 @@ namespace MultiplayerMode{
 
             selectedPortal.portalSellAudioSource.PlayDelayed(0.3f);
 
-            CallCmdSetUpForSellPortal(selectedPortal.netId);
+            CmdSetUpForSellPortal(selectedPortal.netId);
         }
         public void SellAllPortalsAroundTheSelectedCrystalTree(int refundMagicCrystal){
             _magicalCrystal += refundMagicCrystal;
@@ -203,7 +203,7 @@ namespace MultiplayerMode{
             // unconditionally.
             selectedCrystalTree.myPortals[0].portalSellAudioSource.PlayDelayed(0.3f);
             for(int x=0, y=selectedCrystalTree.myPortals.Count; x<y; x++){
-                CallCmdSetUpForSellPortal(selectedCrystalTree.myPortals[x].netId);
+                CmdSetUpForSellPortal(selectedCrystalTree.myPortals[x].netId);
             }
         }
 

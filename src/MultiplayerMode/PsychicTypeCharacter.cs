@@ -12,7 +12,7 @@ namespace MultiplayerMode
 		protected override void SetUpCharacterData()
 		{
 			base.SetUpCharacterData();
-			_type = BaseCharacter.TypeName.Psychic;
+			_type = TypeName.Psychic;
 			_flameResistance = 2;
 			_frostResistance = 9;
 			_natureResistance = 5;

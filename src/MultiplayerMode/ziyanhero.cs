@@ -16,8 +16,8 @@ namespace MultiplayerMode
         protected override void SetUpHeroData()
         {
             base.SetUpHeroData();
-            _heroData = _myUnitsDataManager.heroDataArray[1];
-            _attackFXCount = 2;
+            _heroData = _myUnitsDataManager.heroDataArray[4];
+            _attackFXCount = 5;
             UpdateHeroAttributes();
             _skillTargets = new Collider2D[100];
             // The radius is measured around the cached target position, not around this hero.

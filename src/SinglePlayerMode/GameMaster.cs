@@ -500,7 +500,7 @@ namespace SinglePlayerMode
                     }
                 }
 
-                if (challengeBonusEntry.bonusType == BonusEntryType.flat)
+                if (challengeBonusEntry.bonusType == BonusType.Add)
                 {
                     challengeAwardMoonlightStone += challengeBonusEntry.bonusInt;
                 }

@@ -218,6 +218,7 @@ namespace UnityEngine.SceneManagement
             {
                 builders[sceneName]();
             }
+            Networking.NetworkState.SceneLoaded(sceneName);
         }
     }
 }

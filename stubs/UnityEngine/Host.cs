@@ -151,6 +151,7 @@ namespace UnityEngine.StandIn
             Time.fixedDeltaTime = 0.02f;
             Random.InitState(Random.DefaultSeed);
             ResetStore();
+            ResetNetworking();
         }
     }
 }

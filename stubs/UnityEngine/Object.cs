@@ -292,6 +292,11 @@ namespace UnityEngine
             {
                 return unityEvent.CloneRemapped(map);
             }
+            EventSystems.EventTrigger.Entry triggerEntry = value as EventSystems.EventTrigger.Entry;
+            if (triggerEntry != null)
+            {
+                return triggerEntry.CloneRemapped(map);
+            }
             return value;
         }
     }
