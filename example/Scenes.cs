@@ -19,6 +19,8 @@ public static partial class Scenes
     {
         Host.RegisterScene(FirstScene, BuildLogo);
         Host.RegisterScene("Menu_Main", BuildMainMenu);
+        Host.RegisterScene("Menu_Single_Player", BuildSinglePlayerMenu);
+        RegisterMangaPages();
     }
 
     // The first scene: the logo and every persistent manager.

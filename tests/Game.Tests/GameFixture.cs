@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -14,6 +15,8 @@ public abstract class GameTest : IDisposable
 
     protected void StartGame()
     {
+        // A fresh process: the store that Purchaser keeps in a static field is gone.
+        typeof(Purchaser).GetField("_storeController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Program.StartGame(saveFolder);
     }
 
