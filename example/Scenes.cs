@@ -21,6 +21,7 @@ public static partial class Scenes
         Host.RegisterScene("Menu_Main", BuildMainMenu);
         Host.RegisterScene("Menu_Single_Player", BuildSinglePlayerMenu);
         RegisterMangaPages();
+        RegisterMultiplayerMenu();
     }
 
     // The first scene: the logo and every persistent manager.

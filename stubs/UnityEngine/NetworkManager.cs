@@ -65,6 +65,7 @@ namespace UnityEngine.Networking
                 Debug.LogWarning("NetworkManager StartHost: the network is already active.");
                 return client;
             }
+            CommandWeaver.PatchCommands();
             HostStarting();
             NetworkState.serverActive = true;
             ServerStarted();
@@ -100,6 +101,7 @@ namespace UnityEngine.Networking
                 Debug.LogWarning("NetworkManager StartClient: the network is already active.");
                 return client;
             }
+            CommandWeaver.PatchCommands();
             NetworkConnection connection = new NetworkConnection(1, networkAddress, false);
             NetworkState.localConnection = connection;
             client = new NetworkClient(connection);

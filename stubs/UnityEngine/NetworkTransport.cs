@@ -4,8 +4,9 @@
 // the same port). The one broadcast started with StartBroadcastDiscovery sends its message at once
 // and then every `timeout` milliseconds of unscaled time; every other host that listens on the
 // broadcast port with the same key, version and subversion (SetBroadcastCredentials) receives each
-// packet sent since it began listening as a BroadcastEvent from ReceiveFromHost, with the sender's
-// address on this machine, 127.0.0.1, and the sending host's port.
+// packet sent since it began listening as a BroadcastEvent from ReceiveFromHost, with the sending
+// host's address and port. Hosts stand for different machines, so each has its own address on
+// this machine: the loopback address 127.0.0.(id + 1).
 using System;
 using System.Collections.Generic;
 
@@ -109,6 +110,7 @@ namespace UnityEngine.Networking
             public int seenBroadcast;
             public long nextPacket;
             public byte[] message;
+            public string senderAddress;
             public int senderPort;
         }
 
@@ -116,6 +118,7 @@ namespace UnityEngine.Networking
         {
             public int serial;
             public int hostId;
+            public string senderAddress;
             public int senderPort;
             public int port;
             public int key;
@@ -227,6 +230,7 @@ namespace UnityEngine.Networking
             Broadcast broadcast = new Broadcast();
             broadcast.serial = ++_broadcastSerial;
             broadcast.hostId = hostId;
+            broadcast.senderAddress = "127.0.0." + (hostId + 1);
             broadcast.senderPort = host.port;
             broadcast.port = broadcastPort;
             broadcast.key = key;
@@ -306,6 +310,7 @@ namespace UnityEngine.Networking
             }
             host.nextPacket = latest + 1;
             host.message = broadcast.message;
+            host.senderAddress = broadcast.senderAddress;
             host.senderPort = broadcast.senderPort;
             return true;
         }
@@ -327,7 +332,7 @@ namespace UnityEngine.Networking
                 error = (byte)NetworkError.WrongOperation;
                 return;
             }
-            address = LocalAddress;
+            address = host.senderAddress;
             port = host.senderPort;
             error = (byte)NetworkError.Ok;
         }
