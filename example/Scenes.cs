@@ -22,6 +22,7 @@ public static partial class Scenes
         Host.RegisterScene("Menu_Single_Player", BuildSinglePlayerMenu);
         RegisterMangaPages();
         RegisterMultiplayerMenu();
+        RegisterBattleScenes();
     }
 
     // The first scene: the logo and every persistent manager.

@@ -102,6 +102,13 @@ namespace UnityEngine
         }
     }
 
+    public enum AnimatorUpdateMode
+    {
+        Normal = 0,
+        AnimatePhysics = 1,
+        UnscaledTime = 2
+    }
+
     public class Animator : Behaviour
     {
         private Dictionary<string, float> _values = new Dictionary<string, float>();
@@ -111,6 +118,8 @@ namespace UnityEngine
 
         public float speed = 1f;
         public RuntimeAnimatorController runtimeAnimatorController;
+        // UnscaledTime plays on while the game is paused (Time.timeScale 0), as a pause menu's does.
+        public AnimatorUpdateMode updateMode;
 
         internal override void OnCloned()
         {
@@ -193,7 +202,7 @@ namespace UnityEngine
                 }
                 Enter(states.Get(transition.to));
             }
-            Advance(deltaTime * speed);
+            Advance((updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : deltaTime) * speed);
         }
 
         private void Enter(AnimatorStates.State state)
