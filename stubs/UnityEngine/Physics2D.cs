@@ -20,8 +20,22 @@ namespace UnityEngine
             Engine.physicsStep += Physics2D.Simulate;
         }
 
+        // Every collider that exists, in the order they were made.
+        internal static readonly List<Collider2D> all = new List<Collider2D>();
+
         internal Collider2D()
         {
+            all.Add(this);
+        }
+
+        internal override void OnCloned()
+        {
+            all.Add(this);
+        }
+
+        internal override void OnDestroyed()
+        {
+            all.Remove(this);
         }
 
         public bool isTrigger
@@ -174,22 +188,7 @@ namespace UnityEngine
         // The colliders in the scene that take part in physics, in the order their objects were made.
         private static List<Collider2D> LiveColliders()
         {
-            List<Collider2D> result = new List<Collider2D>();
-            foreach (GameObject go in Engine.objects.ToArray())
-            {
-                if (go.destroyed || !go.activeInHierarchy || Engine.InPrefab(go))
-                {
-                    continue;
-                }
-                foreach (Collider2D collider in go.GetComponents<Collider2D>())
-                {
-                    if (collider.live)
-                    {
-                        result.Add(collider);
-                    }
-                }
-            }
-            return result;
+            return Collider2D.all.FindAll(collider => collider.live);
         }
 
         // Fills results with the colliders whose shape overlaps the circle and whose GameObject's
