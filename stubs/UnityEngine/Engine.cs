@@ -38,7 +38,7 @@ namespace UnityEngine
         private static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
         private static readonly List<KeyValuePair<Object, double>> _destroyQueue = new List<KeyValuePair<Object, double>>();
         private static readonly List<Component> _pending = new List<Component>();
-        private static readonly Dictionary<string, MethodInfo> _methods = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
         private static int _loadingDepth;
 
         internal static double time;
@@ -207,7 +207,7 @@ namespace UnityEngine
         // Methods by name, private ones too, as Unity's messages, Invoke and animation events find them.
         internal static MethodInfo FindMethod(Type type, string name)
         {
-            string key = type.FullName + "." + name;
+            (Type, string) key = (type, name);
             MethodInfo found;
             if (_methods.TryGetValue(key, out found))
             {
