@@ -33,13 +33,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount { get { return _children.Count; } }
-
-        public Transform GetChild(int index)
-        {
-            return _children[index];
-        }
-
         internal List<Transform> Children()
         {
             return new List<Transform>(_children);
@@ -48,34 +41,6 @@ namespace UnityEngine
         public IEnumerator GetEnumerator()
         {
             return Children().GetEnumerator();
-        }
-
-        public int GetSiblingIndex()
-        {
-            return _parent == null ? 0 : _parent._children.IndexOf(this);
-        }
-
-        public void SetAsLastSibling()
-        {
-            if (_parent != null)
-            {
-                _parent._children.Remove(this);
-                _parent._children.Add(this);
-            }
-        }
-
-        public void SetAsFirstSibling()
-        {
-            if (_parent != null)
-            {
-                _parent._children.Remove(this);
-                _parent._children.Insert(0, this);
-            }
-        }
-
-        public void SetParent(Transform newParent)
-        {
-            SetParent(newParent, true);
         }
 
         public void SetParent(Transform newParent, bool worldPositionStays)
@@ -131,23 +96,6 @@ namespace UnityEngine
             return current;
         }
 
-        public Transform FindChild(string path)
-        {
-            return Find(path);
-        }
-
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t._parent)
-            {
-                if (t == other)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         public Vector3 lossyScale
         {
             get
@@ -189,27 +137,6 @@ namespace UnityEngine
         {
             get { return _parent == null ? localRotation : _parent.rotation * localRotation; }
             set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
-        }
-
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-
-        public void Translate(Vector3 translation)
-        {
-            position = position + translation;
         }
 
         internal virtual void CopyLocalTo(Transform other)
