@@ -23,6 +23,7 @@ public static partial class Scenes
         RegisterMangaPages();
         RegisterMultiplayerMenu();
         RegisterBattleScenes();
+        RegisterMultiplayerBattleScenes();
     }
 
     // The first scene: the logo and every persistent manager.

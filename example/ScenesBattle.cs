@@ -470,13 +470,19 @@ public static partial class Scenes
         gameOver.totalAwardText = Label("TotalAwardText", panel);
     }
 
-    // One blink button a tree, in the trees' order; a press is a pointer down and up.
+    // One blink button a tree, in the trees' order, over a background that a press beside the
+    // buttons reaches (index -1, no tree); a press is a pointer down and up.
     static HeroBlinkControlDisplay BuildHeroBlinkControlCanvas()
     {
         GameObject canvas = Node("HeroBlinkControlCanvas", null);
         canvas.tag = "HeroBlinkControlCanvas";
         HeroBlinkControlDisplay blink = canvas.AddComponent<HeroBlinkControlDisplay>();
         blink.HeroBlinkControlPanelGameObject = Node("HeroBlinkControlPanel", canvas.transform);
+        GameObject background = Node("Background", blink.HeroBlinkControlPanelGameObject.transform);
+        background.AddComponent<Image>();
+        EventTrigger backgroundTrigger = background.AddComponent<EventTrigger>();
+        backgroundTrigger.triggers.Add(PointerEntry(EventTriggerType.PointerDown, blink.APointerIsDown));
+        backgroundTrigger.triggers.Add(PointerEntry(EventTriggerType.PointerUp, () => blink.APointerIsUp(-1)));
         blink.crystalTreeButtonGameObjectsArray = new GameObject[TreePositions.Length];
         for (int i = 0; i < TreePositions.Length; i++)
         {
@@ -572,10 +578,34 @@ public static partial class Scenes
     // and level text, and its attack and skill effects.
     static GameObject NewUnit(string name, Type type, bool hero)
     {
+        GameObject unitObject = NewUnitBody(name, type, hero);
+        BaseCharacter unit = unitObject.GetComponent<BaseCharacter>();
+        unit.levelTextSpriteArray = new Sprite[11];
+        for (int i = 0; i < unit.levelTextSpriteArray.Length; i++)
+        {
+            unit.levelTextSpriteArray[i] = Blank<Sprite>("Level" + i);
+        }
+        unit.attackAudioSource = Node("AttackSound", unitObject.transform, false).AddComponent<AudioSource>();
+        unit.skillAudioSource = Node("SkillSound", unitObject.transform, false).AddComponent<AudioSource>();
+        unit.attackAudioDelay = 0.2f;
+        unit.skillAudioDelay = 0.2f;
+        unit.attackAudioBaseVolume = 0.2f;
+        unit.skillAudioBaseVolume = 0.2f;
+        unit.myAttackFX = Host.MakePrefab(NewCharacterAttackFX(name + "AttackFX", AttackFXType(type)));
+        unit.mySkillFX = Host.MakePrefab(NewCharacterAttackFX(name + "SkillFX", typeof(NotMovingAttackFXForSkill)));
+        SetSkillCastLayer(unit, 1 << CharacterLayer);
+        return unitObject;
+    }
+
+    // The body of a unit or a hero of either mode, with the class given: its tag, layer, required
+    // colliders and animator, sprites, health bar and level text (ScenesMultiplayerBattle.cs
+    // shares it).
+    static GameObject NewUnitBody(string name, Type type, bool hero)
+    {
         GameObject unitObject = new GameObject(name);
         unitObject.tag = "MagicalGirl";
         unitObject.layer = CharacterLayer;
-        BaseCharacter unit = (BaseCharacter)unitObject.AddComponent(type);
+        unitObject.AddComponent(type);
         unitObject.GetComponent<BoxCollider2D>().size = new Vector2(2f, 3f);
         unitObject.GetComponent<Animator>().runtimeAnimatorController = UnitStates(hero);
 
@@ -596,21 +626,6 @@ public static partial class Scenes
             Node("Sprite", Node("HeroReviveFront", revive.transform, false).transform, false).AddComponent<SpriteRenderer>();
             Node("Sprite", Node("HeroBlink", mount.transform, false).transform, false).AddComponent<SpriteRenderer>();
         }
-
-        unit.levelTextSpriteArray = new Sprite[11];
-        for (int i = 0; i < unit.levelTextSpriteArray.Length; i++)
-        {
-            unit.levelTextSpriteArray[i] = Blank<Sprite>("Level" + i);
-        }
-        unit.attackAudioSource = Node("AttackSound", unitObject.transform, false).AddComponent<AudioSource>();
-        unit.skillAudioSource = Node("SkillSound", unitObject.transform, false).AddComponent<AudioSource>();
-        unit.attackAudioDelay = 0.2f;
-        unit.skillAudioDelay = 0.2f;
-        unit.attackAudioBaseVolume = 0.2f;
-        unit.skillAudioBaseVolume = 0.2f;
-        unit.myAttackFX = Host.MakePrefab(NewCharacterAttackFX(name + "AttackFX", typeof(MovingAttackFXForAttack)));
-        unit.mySkillFX = Host.MakePrefab(NewCharacterAttackFX(name + "SkillFX", typeof(NotMovingAttackFXForSkill)));
-        SetSkillCastLayer(unit, 1 << CharacterLayer);
         return unitObject;
     }
 
@@ -640,6 +655,14 @@ public static partial class Scenes
         }
     }
 
+    // Melee units (attack range 6) strike with an effect placed on the target; the others shoot.
+    static readonly Type[] MeleeTypes = { typeof(FlameCharacter), typeof(FrozenCharacter), typeof(FireMinionMonster), typeof(LavaGolemMonster) };
+
+    static Type AttackFXType(Type unit)
+    {
+        return Array.IndexOf(MeleeTypes, unit) >= 0 ? typeof(NotMovingAttackFXForAttack) : typeof(MovingAttackFXForAttack);
+    }
+
     static CharacterAttackFX NewCharacterAttackFX(string name, Type type)
     {
         GameObject fx = new GameObject(name);
@@ -664,13 +687,15 @@ public static partial class Scenes
     const float EffectClipLength = 0.4f;
     const float EffectDamageTime = 0.2f;
 
-    // The events by which an attack or skill clip launches its effect (InitAttackFX on a unit or
-    // a tree, InitSkillFX on a unit). None yet: combat damage and tree capture are their own
-    // issue, which returns { Event(AttackEventTime, method) } here; the effects' own events
-    // (EffectStates, CrystalTreeEffectStates) then deal the damage and put the effect away.
+    // The event by which an attack or skill clip launches its effect (InitAttackFX on a unit or
+    // a tree, InitSkillFX on a unit), halfway through the clip; the effects' own events
+    // (EffectStates, CrystalTreeEffectStates) then deal the damage and put the effect away. A
+    // unit's clip plays at Animator.speed = its attack speed buff, as often as its attack
+    // interval (the data's 100 / attackSpeed, never under 0.69 s) over that buff, so it ends
+    // before the next trigger.
     static AnimationEvent[] LaunchEvents(string method)
     {
-        return new AnimationEvent[0];
+        return new[] { Event(AttackEventTime, method) };
     }
 
     // Units and heroes: the int State (0 idle, 1 move, 2 attack, 3 retreat) picks the pose; an

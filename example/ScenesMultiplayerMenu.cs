@@ -1,9 +1,9 @@
 // The engine's part for the multiplayer menu: the Menu_Multiplayer scene (the menu canvas and its
 // panels, the map table, the LAN discovery and the lobby manager) and the prefabs it uses (the
-// host-info row, the lobby player and the game player). Objects, components, children paths and
-// inspector fields are the ones the scripts look up and read; buttons are wired to the handlers
-// they name. Art is a blank placeholder.
-using MultiplayerMode;
+// host-info row and the lobby player; the game player and the prefabs that the match spawns are
+// the map scenes', ScenesMultiplayerBattle.cs). Objects, components, children paths and inspector
+// fields are the ones the scripts look up and read; buttons are wired to the handlers they name.
+// Art is a blank placeholder.
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.StandIn;
@@ -75,21 +75,19 @@ public static partial class Scenes
 
         // Made before the manager: the prefabs are assets, and the manager outlives this scene.
         NorvinixNetworkLobbyPlayer lobbyPlayerPrefab;
-        GameObject gamePlayerPrefab;
         using (Host.Building())
         {
             menu.hostInfoPrefab = Host.MakePrefab(NewHostInfoRow());
             lobbyPlayerPrefab = Host.MakePrefab(NetworkPlayer("LobbyPlayer").AddComponent<NorvinixNetworkLobbyPlayer>());
-            PlayerController gamePlayer = NetworkPlayer("GamePlayer").AddComponent<PlayerController>();
-            gamePlayer.portals = new GameObject[0];
-            gamePlayerPrefab = Host.MakePrefab(gamePlayer.gameObject);
         }
+        MultiplayerBattlePrefabs match = GetMultiplayerBattlePrefabs();
 
         NorvinixNetworkLobbyManager manager = Node("NetworkLobbyManager", null, false).AddComponent<NorvinixNetworkLobbyManager>();
         manager.lobbyScene = MultiplayerMenuScene;
         manager.offlineScene = MultiplayerMenuScene;
         manager.lobbyPlayerPrefab = lobbyPlayerPrefab;
-        manager.gamePlayerPrefab = gamePlayerPrefab;
+        manager.gamePlayerPrefab = match.playerController.gameObject;
+        manager.spawnPrefabs.AddRange(match.spawned);
         manager.maxPlayers = 2;
     }
 

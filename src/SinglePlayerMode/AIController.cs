@@ -160,9 +160,9 @@ namespace SinglePlayerMode
 				}
 			}
 			
-			// Each pass tries the next level on the unresolved trees. The loop ends only if every
-			// pass resolves at least one tree.
-			while(_crystalTreesLeft.Count > 0)
+			// Each pass tries the next level on the unresolved trees. Trees that no pass reaches
+			// (no tree of this AI borders another owner's) stay unresolved at -1.
+			while(_crystalTreesLeft.Count > 0 && _safetyLevelCounter < myCrystalTrees.Count)
 			{
 				_safetyLevelCounter++;
 				_crystalTreesMap.Add(_safetyLevelCounter, new List<CrystalTree>());
@@ -226,7 +226,7 @@ namespace SinglePlayerMode
 				}
 			}
 			
-			while(_crystalTreesLeft.Count > 0)
+			while(_crystalTreesLeft.Count > 0 && _safetyLevelCounter < myCrystalTrees.Count)
 			{
 				_safetyLevelCounter++;
 				

@@ -477,8 +477,8 @@ public class CrystalTree : MonoBehaviour {
 	private bool _defendCrystalTree;
 
 	/// <summary>
-	/// Returns a direction index from 0 to 7, or 8 to stay and defend. If the filtered list is
-	/// empty, Random.Range returns 0 and the indexer throws.
+	/// Returns a direction index from 0 to 7, or 8 to stay and defend; a tree that no level
+	/// reached (-1, every neighbour is its owner's) stays.
 	/// </summary>
 	public int FindATargetCrystalTreeIndex () {
 		if (_safetyLevel == 0) {
@@ -491,6 +491,7 @@ public class CrystalTree : MonoBehaviour {
 			}
 		} else {
 			FindOutPotentialCrystalTreeIndices();
+			if (_potentialTargetCrystalTreeIndices.Count == 0) return 8;
 
 			return _potentialTargetCrystalTreeIndices[Random.Range(0, _potentialTargetCrystalTreeIndices.Count)];
 		}

@@ -278,7 +278,7 @@ namespace UnityEngine
                 return;
             }
             AnimatorStates.State state = _state;
-            foreach (AnimationEvent evt in state.clip.events.ToArray())
+            foreach (AnimationEvent evt in state.clip.events)
             {
                 if (evt.time > after && evt.time <= upTo && _state == state && !destroyed)
                 {

@@ -62,10 +62,12 @@ namespace UnityEngine
             objects.Add(go);
         }
 
+        // By index, not over a copy: no caller makes or destroys objects while it goes through.
         internal static IEnumerable<GameObject> SceneObjects()
         {
-            foreach (GameObject go in objects.ToArray())
+            for (int i = 0; i < objects.Count; i++)
             {
+                GameObject go = objects[i];
                 if (!go.destroyed && !InPrefab(go))
                 {
                     yield return go;
@@ -315,8 +317,9 @@ namespace UnityEngine
 
         private static void RunInvokes()
         {
-            foreach (InvokeEntry entry in _invokes.ToArray())
+            for (int i = 0, count = StartPass(_invokes, ref _invokePass); i < count; i++)
             {
+                InvokeEntry entry = _invokePass[i];
                 if (entry.cancelled)
                 {
                     continue;
@@ -419,8 +422,9 @@ namespace UnityEngine
 
         private static void RunCoroutines(Type phase)
         {
-            foreach (Coroutine coroutine in coroutines.ToArray())
+            for (int i = 0, count = StartPass(coroutines, ref _coroutinePass); i < count; i++)
             {
+                Coroutine coroutine = _coroutinePass[i];
                 if (coroutine.finished)
                 {
                     continue;
@@ -528,10 +532,30 @@ namespace UnityEngine
             }
         }
 
+        // The invokes and coroutines as they are when a pass over them starts (what is added
+        // during the pass waits for the next), copied into a buffer that the pass keeps, as
+        // CancelInvoke and a coroutine's end take entries out at once. The passes over the
+        // behaviours need no copy: they go by index up to the count at the start, as only a
+        // destroy takes them out, at the frame's end (or DestroyImmediate, which the scripts
+        // don't call).
+        private static InvokeEntry[] _invokePass = new InvokeEntry[0];
+        private static Coroutine[] _coroutinePass = new Coroutine[0];
+
+        private static int StartPass<T>(List<T> list, ref T[] buffer)
+        {
+            if (buffer.Length < list.Count)
+            {
+                buffer = new T[list.Count * 2];
+            }
+            list.CopyTo(buffer);
+            return list.Count;
+        }
+
         private static void CallEach(string message)
         {
-            foreach (MonoBehaviour behaviour in behaviours.ToArray())
+            for (int i = 0, count = behaviours.Count; i < count && i < behaviours.Count; i++)
             {
+                MonoBehaviour behaviour = behaviours[i];
                 if (behaviour.started && behaviour.enabled && Live(behaviour))
                 {
                     Call(behaviour, message);
@@ -541,8 +565,9 @@ namespace UnityEngine
 
         private static void RunStarts()
         {
-            foreach (MonoBehaviour behaviour in behaviours.ToArray())
+            for (int i = 0, count = behaviours.Count; i < count && i < behaviours.Count; i++)
             {
+                MonoBehaviour behaviour = behaviours[i];
                 if (!behaviour.started && behaviour.awoken && behaviour.enabled && Live(behaviour))
                 {
                     behaviour.started = true;
@@ -576,8 +601,9 @@ namespace UnityEngine
             CallEach("Update");
             RunInvokes();
             RunCoroutines(null);
-            foreach (Behaviour behaviour in ticking.ToArray())
+            for (int i = 0, count = ticking.Count; i < count && i < ticking.Count; i++)
             {
+                Behaviour behaviour = ticking[i];
                 if (behaviour.enabled && Live(behaviour))
                 {
                     behaviour.Tick(deltaTime);
@@ -617,6 +643,8 @@ namespace UnityEngine
             }
             objects.Clear();
             behaviours.Clear();
+            _invokePass = new InvokeEntry[0];
+            _coroutinePass = new Coroutine[0];
             coroutines.Clear();
             ticking.Clear();
             _invokes.Clear();

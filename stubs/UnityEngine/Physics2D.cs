@@ -77,11 +77,6 @@ namespace UnityEngine
             get { return !destroyed && enabled && Engine.Live(this); }
         }
 
-        internal virtual bool Overlaps(Collider2D other)
-        {
-            return false;
-        }
-
         internal virtual bool OverlapsCircle(Vector2 center, float radius)
         {
             return false;
@@ -105,21 +100,6 @@ namespace UnityEngine
                 Vector3 scale = transform.lossyScale;
                 return new Vector2(Mathf.Abs(_size.x * scale.x) * 0.5f, Mathf.Abs(_size.y * scale.y) * 0.5f);
             }
-        }
-
-        internal override bool Overlaps(Collider2D other)
-        {
-            BoxCollider2D box = other as BoxCollider2D;
-            if (box != null)
-            {
-                Vector2 a = worldCenter;
-                Vector2 b = box.worldCenter;
-                Vector2 ea = worldExtents;
-                Vector2 eb = box.worldExtents;
-                return Mathf.Abs(a.x - b.x) <= ea.x + eb.x && Mathf.Abs(a.y - b.y) <= ea.y + eb.y;
-            }
-            CircleCollider2D circle = other as CircleCollider2D;
-            return circle != null && OverlapsCircle(circle.worldCenter, circle.worldRadius);
         }
 
         internal override bool OverlapsCircle(Vector2 center, float radius)
@@ -160,16 +140,6 @@ namespace UnityEngine
             }
         }
 
-        internal override bool Overlaps(Collider2D other)
-        {
-            CircleCollider2D circle = other as CircleCollider2D;
-            if (circle != null)
-            {
-                return OverlapsCircle(circle.worldCenter, circle.worldRadius);
-            }
-            return other.Overlaps(this);
-        }
-
         internal override bool OverlapsCircle(Vector2 center, float radius)
         {
             float reach = worldRadius + radius;
@@ -182,8 +152,10 @@ namespace UnityEngine
         // Every layer but Ignore Raycast (2), as in Unity.
         public const int DefaultRaycastLayers = ~(1 << 2);
 
-        // The pairs (by instance ids) that overlapped at the last fixed step.
+        // The pairs (by instance ids) that overlapped at the last fixed step, and the set that the
+        // step fills (kept to save regrowing a set at each step).
         private static HashSet<long> _overlapping = new HashSet<long>();
+        private static HashSet<long> _filling = new HashSet<long>();
 
         // The colliders in the scene that take part in physics, in the order their objects were made.
         private static List<Collider2D> LiveColliders()
@@ -196,13 +168,13 @@ namespace UnityEngine
         public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers)
         {
             int count = 0;
-            foreach (Collider2D collider in LiveColliders())
+            foreach (Collider2D collider in Collider2D.all)
             {
                 if (count >= results.Length)
                 {
                     break;
                 }
-                if ((layerMask & (1 << collider.gameObject.layer)) != 0 && collider.OverlapsCircle(point, radius))
+                if (collider.live && (layerMask & (1 << collider.gameObject.layer)) != 0 && collider.OverlapsCircle(point, radius))
                 {
                     results[count++] = collider;
                 }
@@ -217,6 +189,30 @@ namespace UnityEngine
             return x < y ? ((long)x << 32) | (uint)y : ((long)y << 32) | (uint)x;
         }
 
+        // Whether two shapes overlap, from the boxes around them that the step found, so that a
+        // step reads each transform once: two boxes overlap as their boxes do, a circle's box is
+        // its centre and radius.
+        private static bool Overlap(bool circleA, Vector2 minA, Vector2 maxA, bool circleB, Vector2 minB, Vector2 maxB)
+        {
+            if (!circleA && !circleB)
+            {
+                return true;
+            }
+            Vector2 centerA = (minA + maxA) * 0.5f;
+            Vector2 centerB = (minB + maxB) * 0.5f;
+            if (circleA && circleB)
+            {
+                float reach = (maxA.x - minA.x + maxB.x - minB.x) * 0.5f;
+                return (centerA - centerB).sqrMagnitude <= reach * reach;
+            }
+            Vector2 boxMin = circleA ? minB : minA;
+            Vector2 boxMax = circleA ? maxB : maxA;
+            Vector2 center = circleA ? centerA : centerB;
+            float radius = circleA ? (maxA.x - minA.x) * 0.5f : (maxB.x - minB.x) * 0.5f;
+            Vector2 closest = new Vector2(Mathf.Clamp(center.x, boxMin.x, boxMax.x), Mathf.Clamp(center.y, boxMin.y, boxMax.y));
+            return (closest - center).sqrMagnitude <= radius * radius;
+        }
+
         // One fixed step (Engine.physicsStep): finds the pairs with a trigger that overlap now, and
         // sends OnTriggerEnter2D for those that didn't overlap at the step before: to the trigger's
         // GameObject with the other collider, and to the other's GameObject with the trigger.
@@ -227,6 +223,9 @@ namespace UnityEngine
             Vector2[] min = new Vector2[n];
             Vector2[] max = new Vector2[n];
             int[] order = new int[n];
+            bool[] trigger = new bool[n];
+            bool[] circle = new bool[n];
+            GameObject[] body = new GameObject[n];
             for (int i = 0; i < n; i++)
             {
                 Vector2 center = colliders[i].worldCenter;
@@ -234,10 +233,14 @@ namespace UnityEngine
                 min[i] = center - extents;
                 max[i] = center + extents;
                 order[i] = i;
+                trigger[i] = colliders[i].isTrigger;
+                circle[i] = colliders[i] is CircleCollider2D;
+                body[i] = colliders[i].gameObject;
             }
             Array.Sort(order, (p, q) => min[p].x != min[q].x ? min[p].x.CompareTo(min[q].x) : p.CompareTo(q));
 
-            HashSet<long> overlapping = new HashSet<long>();
+            HashSet<long> overlapping = _filling;
+            overlapping.Clear();
             List<KeyValuePair<int, int>> entered = new List<KeyValuePair<int, int>>();
             for (int s = 0; s < n; s++)
             {
@@ -245,21 +248,19 @@ namespace UnityEngine
                 for (int t = s + 1; t < n && min[order[t]].x <= max[i].x; t++)
                 {
                     int j = order[t];
-                    Collider2D a = colliders[i];
-                    Collider2D b = colliders[j];
-                    if (!a.isTrigger && !b.isTrigger)
+                    if (!trigger[i] && !trigger[j])
                     {
                         continue;
                     }
-                    if (a.gameObject == b.gameObject)
+                    if (ReferenceEquals(body[i], body[j]))
                     {
                         continue;
                     }
-                    if (min[j].y > max[i].y || min[i].y > max[j].y || !a.Overlaps(b))
+                    if (min[j].y > max[i].y || min[i].y > max[j].y || !Overlap(circle[i], min[i], max[i], circle[j], min[j], max[j]))
                     {
                         continue;
                     }
-                    long key = PairKey(a, b);
+                    long key = PairKey(colliders[i], colliders[j]);
                     overlapping.Add(key);
                     if (!_overlapping.Contains(key))
                     {
@@ -267,6 +268,7 @@ namespace UnityEngine
                     }
                 }
             }
+            _filling = _overlapping;
             _overlapping = overlapping;
 
             entered.Sort((p, q) => p.Key != q.Key ? p.Key.CompareTo(q.Key) : p.Value.CompareTo(q.Value));

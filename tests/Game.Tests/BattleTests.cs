@@ -2,124 +2,29 @@ using System;
 using System.Collections.Generic;
 using SinglePlayerMode;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// The battle against the AI, from the single-player menu to the result and back. Attacks don't
-// land yet (combat has its own issue), so a battle ends on the clock; where a rule needs a tree
-// to change hands, the test captures it the way a won fight does (CrystalTree.RpcOnOwnerChange).
-public class BattleTests : GameTest
+// The battle against the AI, from the single-player menu to the result and back. Attacks land
+// (CombatTests): an idle player loses its tree in about two minutes, so a test that plays to the
+// clock defends it; where a rule needs a tree to change hands at a given moment, the test
+// captures it the way a won fight does (CrystalTree.RpcOnOwnerChange).
+public class BattleTests : BattleTest
 {
-    const string Menu = "SinglePlayerMenuCanvas/";
-    const string UI = "InGameUICanvas/";
-    const string HUD = UI + "HUDPanel/";
-    const string Selection = UI + "CharacterSelectionPanel/";
-    const string GameOver = UI + "GameOverPanel/";
-    const string Modal = "ModalPanelCanvas/ModalPanel/Dialogue/";
-
-    static PlayerProfile Profile
-    {
-        get { return GameDataManager.singleton.currentPlayerProfile; }
-    }
-
-    static GameMaster Master
-    {
-        get { return GameObject.FindGameObjectWithTag("GameMaster").GetComponent<GameMaster>(); }
-    }
-
-    static string Scene
-    {
-        get { return SceneManager.GetActiveScene().name; }
-    }
-
-    static CrystalTree Tree(int index)
-    {
-        return Host.Find<CrystalTree>("Map/CrystalTreeGroup" + index + "/CrystalTree" + index);
-    }
-
-    static string SpawnPoint(int tree, int point)
-    {
-        return "Map/CrystalTreeGroup" + tree + "/PortalSpawnPoint" + point;
-    }
-
-    static int TreeOf(PlayerList owner)
-    {
-        return Array.FindIndex(Master.mapCrystalTrees, tree => tree.owner == owner);
-    }
-
-    // What a won fight for a tree does; combat (its own issue) brings it in play.
+    // What a won fight for a tree does, at once.
     static void Capture(int tree, PlayerList winner)
     {
         Tree(tree).RpcOnOwnerChange((int)winner);
     }
 
-    static int Crystals()
+    // Four portals of the type given at the player's tree, whose units hold it against the AI's
+    // to the end of the clock.
+    static void Defend(int type)
     {
-        return int.Parse(TextOf(HUD + "MagicalCrystalText"));
-    }
-
-    static void Tap(string path)
-    {
-        Assert.True(Host.Tap(Host.Find(path)), "could not tap " + path);
-        Host.Advance(0.5f);
-    }
-
-    // A new profile in performance mode (the coarser physics step plays a battle faster), with
-    // the story progress and challenge net wins given, then Menu_Single_Player.
-    void EnterSinglePlayerMenu(string difficulty = "normal", int progress = 0, int netWins = 0)
-    {
-        StartAtMainMenu();
-        Host.Type(Host.Find<InputField>("MainMenuCanvas/CreatePlayerProfilePanel/PlayerNameInputField"), "Alice");
-        Click("MainMenuCanvas/CreatePlayerProfilePanel/DifficultyToggles/" + difficulty);
-        Click("MainMenuCanvas/CreatePlayerProfilePanel/ConfirmButton");
-        Click("MainMenuCanvas/StartPanel/ConfigurationButton");
-        Click("MainMenuCanvas/ConfigurationPanel/PerformanceToggle");
-        Click("MainMenuCanvas/ConfigurationPanel/ConfirmButton");
-        Profile.UpdateSinglePlayerProgress(progress);
-        if (netWins > 0)
+        for (int point = 0; point < 4; point++)
         {
-            Profile.UpdateChallengeNetWins(netWins);
-            RestartGame();
-        }
-        Click("MainMenuCanvas/StartPanel/SinglePlayerButton");
-        Assert.True(Host.RunUntil(() => Scene == "Menu_Single_Player" && IsOpen(Menu + "StartPanel"), 5f));
-    }
-
-    // The stage's button and its pre-game manga, then the battle until the clock runs, the help
-    // panel of a first play closed.
-    static void PlayStoryStage(int stage)
-    {
-        Click(Menu + "StartPanel/StoryModeButton");
-        Click(Menu + "StoryModePanel/Stage" + stage);
-        int pages = SinglePlayerDataManager.singleton.storyModeDataArray[stage].preGameMangaPageIndexArray.Length;
-        for (int i = 0; i < pages * Scenes.MangaFramesPerPage; i++)
-        {
-            Host.Advance(i % Scenes.MangaFramesPerPage == 0 ? 1f : 0f);
-            Click(Menu + "MangaPanel/TapButton");
-        }
-        Assert.True(Host.RunUntil(() => Scene == "Single_Story_Stage_" + stage, 3f));
-        Host.Advance(1f);
-        if (IsOpen(UI + "HelpPanel"))
-        {
-            Click(UI + "HelpPanel/CloseButton");
-        }
-    }
-
-    static void StartChallenge()
-    {
-        Click(Menu + "StartPanel/ChallengeModeButton");
-        Click(Menu + "ChallengeModePanel/StartButton");
-        Assert.True(Host.RunUntil(() => Array.IndexOf(Scenes.ChallengeMapScenes, Scene) >= 0, 3f));
-        Host.Advance(1f);
-    }
-
-    static void SelectPortals(params int[] types)
-    {
-        foreach (int type in types)
-        {
-            Click(Selection + "PortalToggle" + type);
+            BuildPortal(TreeOf(PlayerList.Player), point, type);
         }
     }
 
@@ -143,36 +48,6 @@ public class BattleTests : GameTest
         return selected;
     }
 
-    static void BuildPortal(int tree, int point, int type)
-    {
-        Tap(SpawnPoint(tree, point));
-        Click(UI + "PortalPanel/PortalButton" + type);
-    }
-
-    static int UnitsOf(PlayerList owner)
-    {
-        int count = 0;
-        foreach (GameObject unit in GameObject.FindGameObjectsWithTag("MagicalGirl"))
-        {
-            BaseCharacter character = unit.GetComponent<BaseCharacter>();
-            if (character._ownerInt == (int)owner && !character.isHero && character.myState != BaseCharacter.CharacterState.Retreat)
-            {
-                count++;
-            }
-        }
-        return count;
-    }
-
-    static string Clock()
-    {
-        return TextOf(HUD + "CountDownTimerText");
-    }
-
-    static void RunClockTo(string time)
-    {
-        Assert.True(Host.RunUntil(() => Clock() == time, 400f), "the clock did not reach " + time);
-    }
-
     // What a controller has paid for the portals it holds.
     static int PaidFor(CrystalTree tree)
     {
@@ -183,20 +58,6 @@ public class BattleTests : GameTest
             paid += data.levelOneAttributes.cost + (portal.myLevel > 1 ? data.levelTwoAttributes.cost : 0) + (portal.myLevel > 2 ? data.levelThreeAttributes.cost : 0);
         }
         return paid;
-    }
-
-    // The award after the bonus entry that the panel shows (a sum or a factor).
-    static int Blessed(int award)
-    {
-        string bless = TextOf(GameOver + "BlessFromLukiaText");
-        string plus = Say("GameOverPanelDisplayForChallenge_001");
-        return bless.StartsWith(plus) ? award + int.Parse(bless.Substring(plus.Length)) : award * int.Parse(bless.Substring(2));
-    }
-
-    static void ConfirmResult()
-    {
-        Click(GameOver + "ConfirmButton");
-        Assert.True(Host.RunUntil(() => Scene == "Menu_Single_Player" && IsOpen(Menu + "ChallengeModePanel"), 5f));
     }
 
     // Job 1.
@@ -384,10 +245,11 @@ public class BattleTests : GameTest
             Host.Advance(7f);
             targets.Add(Tree(1).targetCrystalTree);
         }
+        // From 04 : 14 it takes the neutral trees, which add to its income and take portals too.
         RunClockTo("02 : 29");
-        Assert.Equal(500 + 10 * 30, ai.magicalCrystal + PaidFor(Tree(1)));
         Assert.Contains(Tree(1).myPortals, portal => portal.myLevel > 1);
-        // Every 7 s it sends its tree's units at one of the neighbours it doesn't own.
+        // Every 7 s it sends its tree's units at one of its neighbours, those it doesn't own or,
+        // once it owns them, those nearer the front.
         Assert.True(targets.SetEquals(new[] { Tree(4).gameObject, Tree(5).gameObject }));
     }
 
@@ -449,11 +311,13 @@ public class BattleTests : GameTest
     {
         EnterSinglePlayerMenu("normal", 4);
         PlayStoryStage(4);
-        // Stage 4 is won holding at least one tree: one each when the clock runs out.
+        Defend(3);
+        // Stage 4 is won holding at least one tree: the player's only one, when the clock runs out.
         Assert.True(Host.RunUntil(() => IsOpen(UI + "GameOverPanel"), 310f));
         Assert.Equal("00 : 00", Clock());
         Assert.Equal(Say("GameOverPanel_001"), TextOf(GameOver + "GameResultText"));
-        Assert.Equal("1", TextOf(GameOver + "Player2CrystalTreeCountText"));
+        Assert.Equal("1", TextOf(GameOver + "Player1CrystalTreeCountText"));
+        Assert.Equal("5", TextOf(GameOver + "Player2CrystalTreeCountText"));
         Assert.Equal("BattleEndingWin", Host.Find<AudioSource>("BackgroundMusic").clip.name);
         Assert.Equal(5, Profile.singlePlayerProgress);
         Assert.False(Profile.charactersUnlocked[9]);
@@ -479,21 +343,28 @@ public class BattleTests : GameTest
         Assert.True(Profile.charactersUnlocked[10]);
     }
 
-    // Stage 1 asks for more trees than the AI's, stage 3 for all of them.
+    // Stage 1 asks for more trees than the AI's, stage 3 for all of them: taking all but the AI's
+    // at the end is not enough. The player holds its tree with the units that beat the AI's.
     [Theory]
-    [InlineData(1, false)]
-    [InlineData(3, true)]
-    public void StoryClockEndLosesWhenTheStagesConditionFails(int stage, bool takeANeutralTree)
+    [InlineData(1, 6, false)]
+    [InlineData(3, 3, true)]
+    public void StoryClockEndLosesWhenTheStagesConditionFails(int stage, int defender, bool takeAllButTheAIs)
     {
         EnterSinglePlayerMenu("normal", stage);
         PlayStoryStage(stage);
-        if (takeANeutralTree)
+        Defend(defender);
+        if (takeAllButTheAIs)
         {
-            Capture(2, PlayerList.Player);
+            RunClockTo("00 : 02");
+            foreach (int tree in new[] { 2, 3, 4, 5 })
+            {
+                Capture(tree, PlayerList.Player);
+            }
         }
         Assert.True(Host.RunUntil(() => IsOpen(UI + "GameOverPanel"), 310f));
+        Assert.Equal("00 : 00", Clock());
         Assert.Equal(Say("GameOverPanel_002"), TextOf(GameOver + "GameResultText"));
-        Assert.Equal(takeANeutralTree ? "2" : "1", TextOf(GameOver + "Player1CrystalTreeCountText"));
+        Assert.Equal(takeAllButTheAIs ? "5" : "1", TextOf(GameOver + "Player1CrystalTreeCountText"));
         Assert.Equal(stage, Profile.singlePlayerProgress);
         Click(GameOver + "ConfirmButton");
         Assert.True(Host.RunUntil(() => Scene == "Menu_Single_Player" && IsOpen(Menu + "StoryModePanel"), 5f));
@@ -550,7 +421,18 @@ public class BattleTests : GameTest
         EnterSinglePlayerMenu("normal", 0, 3);
         StartChallenge();
         Host.Advance(Scenes.CharacterSelectionTimeInSecond);
-        Assert.True(Host.RunUntil(() => IsOpen(UI + "GameOverPanel"), 310f));
+        // The AI takes every other tree; the player evens the count just before the end, when a
+        // surrender, past the first minute but not behind, is refused.
+        Defend(3);
+        RunClockTo("00 : 03");
+        while (Master.baseControllers[1].myCrystalTrees.Count > Master.baseControllers[0].myCrystalTrees.Count)
+        {
+            Capture(TreeOf(PlayerList.AI), PlayerList.Player);
+        }
+        Click(HUD + "OptionButton");
+        Assert.False(Host.Find<Button>(UI + "OptionPanel/SurrenderButton").interactable);
+        Click(UI + "OptionPanel/ResumeButton");
+        Assert.True(Host.RunUntil(() => IsOpen(UI + "GameOverPanel"), 10f));
         Assert.Equal(Say("GameOverPanel_003"), TextOf(GameOver + "GameResultText"));
         Assert.Equal("\u00F7 2", TextOf(GameOver + "GameResultFactorText"));
         Assert.False(Host.Find(GameOver + "HeroBonusLine").activeSelf);
@@ -568,12 +450,9 @@ public class BattleTests : GameTest
         Click(HUD + "OptionButton");
         Assert.False(Host.Find<Button>(UI + "OptionPanel/SurrenderButton").interactable);
         Click(UI + "OptionPanel/ResumeButton");
+        // After the first minute the AI has taken more trees than the player's one.
         Host.Advance(Scenes.MinChallengeGameTimeInSecond);
-        Click(HUD + "OptionButton");
-        Assert.False(Host.Find<Button>(UI + "OptionPanel/SurrenderButton").interactable);
-        Click(UI + "OptionPanel/ResumeButton");
-        int neutral = Array.FindIndex(Master.mapCrystalTrees, tree => tree.owner == PlayerList.Neutral);
-        Capture(neutral, PlayerList.AI);
+        Assert.True(Master.baseControllers[1].myCrystalTrees.Count > 1);
         Click(HUD + "OptionButton");
         Click(UI + "OptionPanel/SurrenderButton");
         Host.Advance(1f);

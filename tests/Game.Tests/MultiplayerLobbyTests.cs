@@ -269,17 +269,6 @@ public class MultiplayerLobbyTests : GameTest
         Assert.Equal(string.Empty, TextOf(Lobby + "/JoinPlayers"));
         Assert.False(Host.Find<Button>(Lobby + "/StartGameButton").interactable);
         bob = JoinAsRemotePlayer("Bob");
-
-        // The match is a later issue: the map is an empty scene, and the game player has the
-        // BaseController alone (the PlayerController looks for the map's in-game UI).
-        Host.RegisterScene("Multi_Map_0_Arena", () => { });
-        using (Host.Building())
-        {
-            GameObject gamePlayer = new GameObject("GamePlayer");
-            gamePlayer.AddComponent<NetworkIdentity>().localPlayerAuthority = true;
-            gamePlayer.AddComponent<BaseController>().portals = new GameObject[0];
-            ((NetworkLobbyManager)NetworkManager.singleton).gamePlayerPrefab = Host.MakePrefab(gamePlayer);
-        }
         Click(Lobby + "/StartGameButton");
         Assert.True(Host.Find<Animator>("SceneLoadingCanvas/LoadingScreen").GetBool("Visible"));
         Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Multi_Map_0_Arena", 2f));
