@@ -35,6 +35,14 @@ public abstract class GameTest : IDisposable
         Assert.True(Host.RunUntil(Program.MainMenuIsShown, 30f));
     }
 
+    // Fills in and confirms the main menu's create-profile panel.
+    protected static void CreateProfile(string name = "Alice", string difficulty = "normal")
+    {
+        Host.Type(Host.Find<InputField>("MainMenuCanvas/CreatePlayerProfilePanel/PlayerNameInputField"), name);
+        Click("MainMenuCanvas/CreatePlayerProfilePanel/DifficultyToggles/" + difficulty);
+        Click("MainMenuCanvas/CreatePlayerProfilePanel/ConfirmButton");
+    }
+
     protected static void Click(string path)
     {
         Assert.True(Host.Click(Host.Find<Selectable>(path)), "could not click " + path);
@@ -124,9 +132,7 @@ public abstract class BattleTest : GameTest
     protected void EnterSinglePlayerMenu(string difficulty = "normal", int progress = 0, int netWins = 0)
     {
         StartAtMainMenu();
-        Host.Type(Host.Find<InputField>("MainMenuCanvas/CreatePlayerProfilePanel/PlayerNameInputField"), "Alice");
-        Click("MainMenuCanvas/CreatePlayerProfilePanel/DifficultyToggles/" + difficulty);
-        Click("MainMenuCanvas/CreatePlayerProfilePanel/ConfirmButton");
+        CreateProfile("Alice", difficulty);
         Click("MainMenuCanvas/StartPanel/ConfigurationButton");
         Click("MainMenuCanvas/ConfigurationPanel/PerformanceToggle");
         Click("MainMenuCanvas/ConfigurationPanel/ConfirmButton");

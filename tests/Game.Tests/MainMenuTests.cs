@@ -10,13 +10,6 @@ public class MainMenuTests : GameTest
     const string Menu = "MainMenuCanvas/";
     const string Modal = "ModalPanelCanvas/ModalPanel/Dialogue/";
 
-    static void CreateProfile(string name, string difficulty = "normal")
-    {
-        Host.Type(Host.Find<InputField>(Menu + "CreatePlayerProfilePanel/PlayerNameInputField"), name);
-        Click(Menu + "CreatePlayerProfilePanel/DifficultyToggles/" + difficulty);
-        Click(Menu + "CreatePlayerProfilePanel/ConfirmButton");
-    }
-
     [Fact]
     public void LogoWaitsForItsBackgroundThenOpensTheCreateProfilePanel()
     {

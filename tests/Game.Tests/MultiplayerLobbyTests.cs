@@ -28,8 +28,7 @@ public class MultiplayerLobbyTests : GameTest
     void OpenMultiplayerMenu()
     {
         StartAtMainMenu();
-        Host.Type(Host.Find<InputField>("MainMenuCanvas/CreatePlayerProfilePanel/PlayerNameInputField"), "Alice");
-        Click("MainMenuCanvas/CreatePlayerProfilePanel/ConfirmButton");
+        CreateProfile();
         Click("MainMenuCanvas/StartPanel/MultiplayerButton");
         Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Menu_Multiplayer" && IsOpen(Start), 5f));
     }

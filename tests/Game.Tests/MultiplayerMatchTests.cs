@@ -54,8 +54,7 @@ public class MultiplayerMatchTests : GameTest
     void StartMatch(int map)
     {
         StartAtMainMenu();
-        Host.Type(Host.Find<InputField>("MainMenuCanvas/CreatePlayerProfilePanel/PlayerNameInputField"), "Alice");
-        Click("MainMenuCanvas/CreatePlayerProfilePanel/ConfirmButton");
+        CreateProfile();
         Click("MainMenuCanvas/StartPanel/MultiplayerButton");
         Assert.True(Host.RunUntil(() => Scene == "Menu_Multiplayer" && IsOpen(Menu + "StartPanel"), 5f));
         Click(Menu + "StartPanel/HostGameButton");

@@ -28,8 +28,7 @@ public class SinglePlayerMenuTests : GameTest
     void StartWithProfile()
     {
         StartAtMainMenu();
-        Host.Type(Host.Find<InputField>("MainMenuCanvas/CreatePlayerProfilePanel/PlayerNameInputField"), "Alice");
-        Click("MainMenuCanvas/CreatePlayerProfilePanel/ConfirmButton");
+        CreateProfile();
     }
 
     // The main menu's Single Player button, then the start panel of Menu_Single_Player.
