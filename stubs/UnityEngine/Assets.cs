@@ -1,6 +1,6 @@
 // Plain stand-in of the Unity engine (not Unity's code): assets. TextAssets are read from the
-// output's Resources folder; sprites, clips, fonts and prefabs are blank placeholders that the
-// host registers. Texture2D.ReadPixels samples the stand-in screen.
+// output's Resources folder; sprites, clips, fonts, prefabs and asset bundles are blank placeholders
+// that the host makes. Texture2D.ReadPixels samples the stand-in screen.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,32 +39,11 @@ namespace UnityEngine
 
     public static class Resources
     {
-        internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
-
+        // Only text assets are loaded from the Resources folder (path plus .xml).
         public static T Load<T>(string path) where T : Object
         {
-            return Load(path, typeof(T)) as T;
-        }
-
-        public static Object Load(string path, Type type)
-        {
-            Object asset;
-            if (assets.TryGetValue(path, out asset) && type.IsInstanceOfType(asset))
-            {
-                return asset;
-            }
-            if (type == typeof(TextAsset) || type == typeof(Object))
-            {
-                foreach (string extension in new string[] { ".xml", ".txt", ".json", ".bytes" })
-                {
-                    string file = Path.Combine(Application.dataPath, "Resources", path + extension);
-                    if (File.Exists(file))
-                    {
-                        return new TextAsset(File.ReadAllText(file));
-                    }
-                }
-            }
-            return null;
+            string file = Path.Combine(Application.dataPath, "Resources", path + ".xml");
+            return typeof(T) == typeof(TextAsset) && File.Exists(file) ? new TextAsset(File.ReadAllText(file)) as T : null;
         }
     }
 

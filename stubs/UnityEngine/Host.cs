@@ -20,11 +20,6 @@ namespace UnityEngine.StandIn
             SceneManager.builders[name] = builder;
         }
 
-        public static void RegisterAsset(string path, Object asset)
-        {
-            Resources.assets[path] = asset;
-        }
-
         public static void RegisterAssetBundle(string bundleName, params Object[] assets)
         {
             AssetBundle.registered[bundleName] = assets;
@@ -143,7 +138,6 @@ namespace UnityEngine.StandIn
         {
             Engine.Reset();
             Debug.errors.Clear();
-            Resources.assets.Clear();
             AssetBundle.registered.Clear();
             SceneManager.builders.Clear();
             SceneManager.activeScene = string.Empty;

@@ -198,10 +198,6 @@ namespace UnityEngine.Networking
             }
         }
 
-        internal virtual void ClientSceneChanged(string sceneName)
-        {
-        }
-
         // A remote client left: its player and the objects it had authority over are destroyed.
         internal virtual void ServerDisconnect(NetworkConnection conn)
         {
@@ -403,14 +399,6 @@ namespace UnityEngine.Networking
                 {
                     NetworkState.ServerSpawn(gamePlayer, owner, true, false);
                 }
-            }
-        }
-
-        internal override void ClientSceneChanged(string sceneName)
-        {
-            if (InLobbyScene(sceneName))
-            {
-                CallOnClientEnterLobby();
             }
         }
 

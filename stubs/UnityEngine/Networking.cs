@@ -329,7 +329,6 @@ namespace UnityEngine.Networking
         internal static readonly Dictionary<uint, NetworkIdentity> spawned = new Dictionary<uint, NetworkIdentity>();
         internal static readonly List<StandIn.SentCommand> sentCommands = new List<StandIn.SentCommand>();
         internal static string serverScenePending;
-        internal static string clientScenePending;
 
         // This process joined a remote host with StartClient.
         internal static bool clientOnly { get { return client != null && !serverActive; } }
@@ -502,7 +501,7 @@ namespace UnityEngine.Networking
         }
 
         // Called by SceneManager once a scene is built and awake: finishes a scene change that the
-        // server (ServerChangeScene) or the stand-in remote host asked for.
+        // server asked for (ServerChangeScene).
         internal static void SceneLoaded(string sceneName)
         {
             NetworkManager manager = NetworkManager.singleton;
@@ -516,20 +515,6 @@ namespace UnityEngine.Networking
                     if (manager != null)
                     {
                         manager.ServerSceneChanged(sceneName);
-                    }
-                }
-                return;
-            }
-            if (clientScenePending != null)
-            {
-                bool match = clientScenePending == sceneName;
-                clientScenePending = null;
-                if (match && clientOnly)
-                {
-                    SpawnSceneObjects(false);
-                    if (manager != null)
-                    {
-                        manager.ClientSceneChanged(sceneName);
                     }
                 }
             }
@@ -552,7 +537,6 @@ namespace UnityEngine.Networking
             localConnection = null;
             client = null;
             serverScenePending = null;
-            clientScenePending = null;
             foreach (NetworkIdentity identity in new List<NetworkIdentity>(spawned.Values))
             {
                 Unspawn(identity);
@@ -583,7 +567,6 @@ namespace UnityEngine.Networking
             spawned.Clear();
             sentCommands.Clear();
             serverScenePending = null;
-            clientScenePending = null;
         }
     }
 }
