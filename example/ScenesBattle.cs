@@ -462,9 +462,9 @@ public static partial class Scenes
         gameOver.heroBonusLineGameObject = Node("HeroBonusLine", panel);
         gameOver.heroBonusTitleText = Label("HeroBonusTitleText", gameOver.heroBonusLineGameObject.transform);
         gameOver.heroBonusText = Label("HeroBonusText", gameOver.heroBonusLineGameObject.transform);
-        Text blessTitle = Label("BlessFromLukiaTitleText", panel);
+        Text blessTitle = Label("BonusEntryTitleText", panel);
         gameOver.blessFromLukiaTitleOutline = blessTitle.gameObject.AddComponent<Outline>();
-        gameOver.blessFromLukiaText = Label("BlessFromLukiaText", panel);
+        gameOver.blessFromLukiaText = Label("BonusEntryText", panel);
         gameOver.blessFromLukiaOutline = gameOver.blessFromLukiaText.gameObject.AddComponent<Outline>();
         gameOver.doubleAwardBadgeText = Label("DoubleAwardBadgeText", panel);
         gameOver.totalAwardText = Label("TotalAwardText", panel);

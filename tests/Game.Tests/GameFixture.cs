@@ -215,7 +215,7 @@ public abstract class BattleTest : GameTest
     // The award after the bonus entry that the panel shows (a sum or a factor).
     protected static int Blessed(int award)
     {
-        string bless = TextOf(GameOver + "BlessFromLukiaText");
+        string bless = TextOf(GameOver + "BonusEntryText");
         string plus = Say("GameOverPanelDisplayForChallenge_001");
         return bless.StartsWith(plus) ? award + int.Parse(bless.Substring(plus.Length)) : award * int.Parse(bless.Substring(2));
     }
