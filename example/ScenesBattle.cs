@@ -6,6 +6,7 @@
 // name. Art and sound are blank placeholders.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using SinglePlayerMode;
 using UnityEngine;
 using UnityEngine.Events;
@@ -629,29 +630,14 @@ public static partial class Scenes
         return unitObject;
     }
 
-    // The area skills (Felfire, Blizzard, Hurricane, Peace, XiaoNuan, ZiYan) search the units' layer.
-    static void SetSkillCastLayer(BaseCharacter unit, LayerMask mask)
+    // The area skills (Felfire, Blizzard, Hurricane, Peace, XiaoNuan, ZiYan) search the units'
+    // layer: their inspector field skillCastLayer, in either mode.
+    static void SetSkillCastLayer(Component unit, LayerMask mask)
     {
-        switch (unit)
+        FieldInfo field = unit.GetType().GetField("skillCastLayer");
+        if (field != null)
         {
-            case FelfireCharacter felfire:
-                felfire.skillCastLayer = mask;
-                break;
-            case BlizzardCharacter blizzard:
-                blizzard.skillCastLayer = mask;
-                break;
-            case HurricaneCharacter hurricane:
-                hurricane.skillCastLayer = mask;
-                break;
-            case PeaceCharacter peace:
-                peace.skillCastLayer = mask;
-                break;
-            case XiaoNuanHero xiaoNuan:
-                xiaoNuan.skillCastLayer = mask;
-                break;
-            case ZiYanHero ziYan:
-                ziYan.skillCastLayer = mask;
-                break;
+            field.SetValue(unit, mask);
         }
     }
 

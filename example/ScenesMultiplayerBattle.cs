@@ -381,28 +381,7 @@ public static partial class Scenes
         unit.skillAudioBaseVolume = 0.2f;
         unit.myAttackFX = Host.MakePrefab(NewMultiplayerAttackFX(name + "AttackFX", typeof(MovingAttackFXForAttack)));
         unit.mySkillFX = Host.MakePrefab(NewMultiplayerAttackFX(name + "SkillFX", typeof(NotMovingAttackFXForSkill)));
-        LayerMask mask = 1 << CharacterLayer;
-        switch (unit)
-        {
-            case FelfireCharacter felfire:
-                felfire.skillCastLayer = mask;
-                break;
-            case BlizzardCharacter blizzard:
-                blizzard.skillCastLayer = mask;
-                break;
-            case HurricaneCharacter hurricane:
-                hurricane.skillCastLayer = mask;
-                break;
-            case PeaceCharacter peace:
-                peace.skillCastLayer = mask;
-                break;
-            case XiaoNuanHero xiaoNuan:
-                xiaoNuan.skillCastLayer = mask;
-                break;
-            case ZiYanHero ziYan:
-                ziYan.skillCastLayer = mask;
-                break;
-        }
+        SetSkillCastLayer(unit, 1 << CharacterLayer);
         return unitObject;
     }
 
