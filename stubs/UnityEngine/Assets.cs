@@ -132,7 +132,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public Color backgroundColor = Color.black;
-        public float orthographicSize = 5f;
 
         public static Camera main
         {
@@ -163,7 +162,6 @@ namespace UnityEngine.SceneManagement
     {
         internal static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         internal static string activeScene = string.Empty;
-        internal static double loadTime;
 
         public static event Action<Scene> sceneUnloaded;
 
@@ -192,7 +190,6 @@ namespace UnityEngine.SceneManagement
                 sceneUnloaded(new Scene(old));
             }
             activeScene = sceneName;
-            loadTime = Engine.time;
             using (Engine.Loading())
             {
                 builders[sceneName]();

@@ -10,7 +10,6 @@ namespace UnityEngine
         public bool loop;
         public float volume = 1f;
         public bool mute;
-        public bool playOnAwake;
 
         public bool isPlaying { get; private set; }
 

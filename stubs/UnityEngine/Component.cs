@@ -84,10 +84,6 @@ namespace UnityEngine
             return _gameObject.GetComponentInParent<T>();
         }
 
-        public void SendMessage(string methodName)
-        {
-            _gameObject.SendMessage(methodName);
-        }
     }
 
     public class Behaviour : Component
@@ -165,16 +161,6 @@ namespace UnityEngine
             Engine.CancelInvoke(this, methodName);
         }
 
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.IsInvoking(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Engine.IsInvoking(this, null);
-        }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return StartCoroutineNamed(routine, null);
@@ -246,10 +232,6 @@ namespace UnityEngine
             }
         }
 
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     public class YieldInstruction

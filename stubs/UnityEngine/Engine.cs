@@ -310,11 +310,6 @@ namespace UnityEngine
             _invokes.RemoveAll(e => e.cancelled);
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string methodName)
-        {
-            return _invokes.Exists(e => !e.cancelled && ReferenceEquals(e.target, target) && (methodName == null || e.methodName == methodName));
-        }
-
         private static void RunInvokes()
         {
             for (int i = 0, count = StartPass(_invokes, ref _invokePass); i < count; i++)
@@ -536,8 +531,7 @@ namespace UnityEngine
         // during the pass waits for the next), copied into a buffer that the pass keeps, as
         // CancelInvoke and a coroutine's end take entries out at once. The passes over the
         // behaviours need no copy: they go by index up to the count at the start, as only a
-        // destroy takes them out, at the frame's end (or DestroyImmediate, which the scripts
-        // don't call).
+        // destroy takes them out, at the frame's end.
         private static InvokeEntry[] _invokePass = new InvokeEntry[0];
         private static Coroutine[] _coroutinePass = new Coroutine[0];
 

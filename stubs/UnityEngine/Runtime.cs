@@ -15,10 +15,7 @@ namespace UnityEngine
         public static float deltaTime { get { return Engine.inFixedStep ? fixedDeltaTime : Engine.deltaTime; } }
         public static float unscaledTime { get { return (float)Engine.unscaledTime; } }
         public static float unscaledDeltaTime { get { return Engine.unscaledDeltaTime; } }
-        public static float realtimeSinceStartup { get { return (float)Engine.unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return (float)(Engine.time - SceneManagement.SceneManager.loadTime); } }
         public static float fixedTime { get { return (float)Engine.fixedTime; } }
-        public static int frameCount { get { return Engine.frameCount; } }
 
         public static float fixedDeltaTime
         {
@@ -36,11 +33,6 @@ namespace UnityEngine
             Console.WriteLine(message);
         }
 
-        public static void LogFormat(string format, params object[] args)
-        {
-            Log(string.Format(format, args));
-        }
-
         public static void LogWarning(object message)
         {
             Console.WriteLine("Warning: " + message);
@@ -50,11 +42,6 @@ namespace UnityEngine
         {
             errors.Add(Convert.ToString(message));
             Console.WriteLine("Error: " + message);
-        }
-
-        public static void LogErrorFormat(string format, params object[] args)
-        {
-            LogError(string.Format(format, args));
         }
 
         public static void LogException(Exception exception)
@@ -71,29 +58,11 @@ namespace UnityEngine
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
         public static SystemLanguage systemLanguage = SystemLanguage.English;
         public static int targetFrameRate = -1;
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-
-        public static void Quit()
-        {
-            Debug.Log("Application.Quit");
-        }
-
-        public static void OpenURL(string url)
-        {
-            Debug.Log("Application.OpenURL " + url);
-        }
     }
 
     public static class SystemInfo
     {
         public static string deviceModel = "Stand-in Device";
-        public static string deviceUniqueIdentifier = "stand-in-device";
-    }
-
-    public static class Screen
-    {
-        public static int width = 1280;
-        public static int height = 720;
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -18,8 +18,6 @@ namespace UnityEngine.Events
             _listeners.Clear();
         }
 
-        public int listenerCount { get { return _listeners.Count; } }
-
         // A method without parameters wired to an event that passes one, as the inspector allows.
         internal void AddVoidListener(UnityAction call)
         {
@@ -113,11 +111,6 @@ namespace UnityEngine
         public bool interactable = true;
         public bool blocksRaycasts = true;
     }
-
-    public sealed class Canvas : Behaviour
-    {
-        public int sortingOrder;
-    }
 }
 
 namespace UnityEngine.UI
@@ -154,7 +147,6 @@ namespace UnityEngine.UI
         public string text = string.Empty;
         public Font font;
         public TextAnchor alignment;
-        public int fontSize = 14;
     }
 
     public class Shadow : Behaviour
