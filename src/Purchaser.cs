@@ -7,6 +7,7 @@ public class Purchaser : MonoBehaviour , IStoreListener
 {
     private static IStoreController _storeController;
     private static IExtensionProvider _storeExtensionProvider;
+    private static Purchaser singleton;
 
     private bool _isGooglePlayStoreSelected;
     private bool _isProcessing;
@@ -46,6 +47,8 @@ public class Purchaser : MonoBehaviour , IStoreListener
         _myLanguageManager = LanguageManager.singleton;
 
         _myShopPanelDisplay = GetComponent<ShopPanelDisplay>();
+
+        singleton = this;
 
         if (_storeController == null)
         {
@@ -308,14 +311,14 @@ public class Purchaser : MonoBehaviour , IStoreListener
 
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
     {
-        OnProcessPurchasePassed(args.purchasedProduct.definition.id);
-        _isProcessing = false;
+        singleton.OnProcessPurchasePassed(args.purchasedProduct.definition.id);
+        singleton._isProcessing = false;
         return PurchaseProcessingResult.Complete;
     }
 
     public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
     {
         Debug.Log(string.Format("OnPurchaseFailed: FAIL. Product: '{0}', PurchaseFailureReason: {1}", product.definition.storeSpecificId, failureReason));
-        _isProcessing = false;
+        singleton._isProcessing = false;
     }
 }

@@ -324,10 +324,27 @@ public class SinglePlayerMenuTests : GameTest
         Assert.True(IsOpen(Challenge));
         Assert.True(Host.Find(Challenge + "/DoubleAwardBadge").activeSelf);
 
+        // A second visit, after Menu_Main: the store answers the shop that is open now.
+        Click(Challenge + "/ReturnButton");
+        Click(Start + "/ReturnButton");
+        Assert.True(Host.RunUntil(Program.MainMenuIsShown, 3f));
+        EnterSinglePlayerMenu();
+        Click(Start + "/ChallengeModeButton");
+        Click(Challenge + "/ShopButton");
+        Host.storeApprovesPurchases = false;
+        Click(Shop + "/MoonlightStoneTier4/BuyButton");
+        Assert.False(IsOpen(Modal));
+        Host.storeApprovesPurchases = true;
+        Click(Shop + "/MoonlightStoneTier1/BuyButton");
+        Assert.Equal(Say("Purchaser_001"), TextOf(Question));
+        Confirm();
+        Assert.Equal("\u00D7 12000", TextOf(Shop + "/MoonlightStonePanel/Amount"));
+
         RestartGame();
         Assert.True(ShopDataManager.singleton.myShopData.doubleAwardBadge);
         Assert.True(ShopDataManager.singleton.myShopData.hero0Unlocked);
-        Assert.Equal(6000, ShopDataManager.singleton.myShopData.shopMoonlightStoneAmount);
+        Assert.Equal(12000, ShopDataManager.singleton.myShopData.shopMoonlightStoneAmount);
+        Assert.Equal(12000, Profile.moonlightStone);
         Assert.Equal(0, Profile.heroUpgradeLevels[4]);
     }
 
