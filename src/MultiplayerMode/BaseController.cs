@@ -355,7 +355,7 @@ public class BaseController : NetworkBehaviour
 
     public bool CanSpawnAMagicalGirl()
         {
-        return (_currentNumberOfMagicalGirls <= _maxNumberOfMagicalGirls);
+        return (_currentNumberOfMagicalGirls < _maxNumberOfMagicalGirls);
         }
 
     protected void OnGameOver()

@@ -288,8 +288,7 @@ namespace SinglePlayerMode
         /// <returns></returns>
         public bool CanSpawnAMagicalGirl()
         {
-            // Uses <=, so a spawn is allowed while the current count equals the maximum.
-            return _currentNumberOfMagicalGirls <= _maxNumberOfMagicalGirls;
+            return _currentNumberOfMagicalGirls < _maxNumberOfMagicalGirls;
         }
 
         /// <summary>

@@ -56,7 +56,10 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return System.IO.Path.Combine(dataPath, "StreamingAssets"); } }
         public static string persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "StandInPersistentData");
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
-        public static SystemLanguage systemLanguage = SystemLanguage.English;
+        public static SystemLanguage systemLanguage
+        {
+            get { return System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "zh" ? SystemLanguage.Chinese : SystemLanguage.English; }
+        }
         public static int targetFrameRate = -1;
     }
 

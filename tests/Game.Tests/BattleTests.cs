@@ -143,10 +143,9 @@ public class BattleTests : BattleTest
             BuildPortal(0, point, 0);
         }
         Assert.Equal(100, Crystals());
-        // Four portals summon one each every 5 s; a unit lives 50 s. CanSpawnAMagicalGirl lets one
-        // more spawn while the count equals the maximum, so the count stops one past it.
+        // Four portals summon one each every 5 s; a unit lives 50 s, so only the cap stops them.
         Host.Advance(42f);
-        Assert.Equal(Scenes.MaxNumberOfMagicalGirls + 1, UnitsOf(PlayerList.Player));
+        Assert.Equal(Scenes.MaxNumberOfMagicalGirls, UnitsOf(PlayerList.Player));
     }
 
     // Job 4.

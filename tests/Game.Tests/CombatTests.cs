@@ -122,8 +122,8 @@ public class CombatTests : BattleTest
 
         // The AI's flame units (armour 20: × 1/1.2) take frost 40 × 9/10 → 30 from Frozen, nature
         // 45 × 2/10 → 7 from Elf and normal 500/2 → 208 from tree 2, once the units took it, and
-        // nothing else (a frame's loss is a sum of those); they deal flame 40 × 2/10 → 6 to Frozen
-        // (armour 20). A unit killed before its 50 s are up retreats, and is gone 2.5 s later.
+        // nothing else (a frame's loss is a sum of those); they deal flame 40 × 2/10 → 6 a hit to
+        // Frozen (armour 20). A unit killed before its 50 s are up retreats, and is gone 2.5 s later.
         Field field = new Field();
         BaseCharacter killed = null;
         Assert.True(field.Play(120f, () =>
@@ -137,7 +137,9 @@ public class CombatTests : BattleTest
         Assert.Contains(-7, onAI);
         Assert.Contains(-208, onAI);
         Assert.All(onAI, change => Assert.Contains(-change, SumsOf(7, 30, 208)));
-        Assert.Contains(-6, field.Changes(unit => unit is FrozenCharacter));
+        List<int> onFrozen = field.Changes(unit => unit is FrozenCharacter).Where(change => change < 0).ToList();
+        Assert.NotEmpty(onFrozen);
+        Assert.All(onFrozen, change => Assert.Contains(-change, SumsOf(6)));
         Assert.Equal(BaseCharacter.CharacterState.Retreat, killed.myState);
         Host.Advance(0.5f);
         Assert.Equal("Retreat", killed.GetComponent<Animator>().currentStateName);
@@ -181,8 +183,8 @@ public class CombatTests : BattleTest
         }
         Assert.Contains(field.clips, unit => unit.Key is ElfCharacter && unit.Value.StartsWith(new string('A', CoolDown(6)) + "S"));
         // Elf's skill poisons an enemy: a Frozen's regeneration (2 a second, every 2 s) turns into
-        // a loss of (2% of its 400 - 2) × 2.
-        Assert.Contains(-12, field.Changes(unit => unit is FrozenCharacter));
+        // a loss of (2% of its 400 a poisoning, up to three - 2) × 2.
+        Assert.Contains(field.Changes(unit => unit is FrozenCharacter), change => new[] { -12, -28, -44 }.Contains(change));
         // Blizzard's skill splashes every enemy within 8 of its target (OverlapCircleNonAlloc): 25
         // × 2/10 × 1/1.1 → 4 to each Elf at once, never a Frozen of its own side (25 × 5/10 × 1/1.2
         // → 10).

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -45,6 +46,28 @@ public class MainMenuTests : GameTest
         Assert.True(IsOpen(Menu + "StartPanel"));
         Assert.Equal("Alice", GameDataManager.singleton.currentPlayerProfile.playerName);
         Assert.Equal(GameDifficulty.hard, GameDataManager.singleton.currentPlayerProfile.gameDifficulty);
+    }
+
+    [Fact]
+    public void TextsAndFontFollowAChineseSystem()
+    {
+        CultureInfo culture = CultureInfo.CurrentUICulture;
+        CultureInfo.CurrentUICulture = new CultureInfo("zh-CN");
+        try
+        {
+            StartAtMainMenu();
+            Assert.Same(LanguageManager.singleton.chineseFont, LanguageManager.singleton.currentFont);
+            Click(Menu + "CreatePlayerProfilePanel/ConfirmButton");
+            Assert.Equal("请输入名字。", TextOf(Modal + "QuestionBackground/QuestionText"));
+            Click(Modal + "ConfirmButton");
+            CreateProfile("Alice");
+            Click(Menu + "StartPanel/ChangePlayerProfileButton");
+            Assert.Equal("名字：Alice", TextOf(Menu + "PlayerProfilesPanel/PlayerProfile0/ExistingPlayerProfile/PlayerName"));
+        }
+        finally
+        {
+            CultureInfo.CurrentUICulture = culture;
+        }
     }
 
     [Fact]

@@ -326,6 +326,19 @@ public class MultiplayerMatchTests : GameTest
         Assert.Contains(neutral, Alice.myCrystalTrees);
     }
 
+    // The unit cap: four portals summon one each every 5 s, and units live longer than the wait.
+    [Fact]
+    public void AlicesPortalsSummonUpToTheCapAndNoFurther()
+    {
+        StartPlay(0, 0);
+        foreach (PortalSpawnPoint point in Alice.myPortalSpawnPoints.ToArray())
+        {
+            BuildPortal(point, 0);
+        }
+        Host.Advance(42f);
+        Assert.Equal(Scenes.MaxNumberOfMagicalGirls, UnitsOf(PlayerList.Player1));
+    }
+
     // Job 5.
     [Fact]
     public void TakingBobsLastTreeWinsAtOnceAndTheSavedWinIsShownBackInTheMenu()
