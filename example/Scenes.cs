@@ -50,9 +50,7 @@ public static partial class Scenes
         GameAudioManager audio = managers.AddComponent<GameAudioManager>();
         audio.masterMixer = Blank<AudioMixer>("MasterMixer");
         audio.musicMixerNormal = Blank<AudioMixerSnapshot>("Normal");
-        audio.musicMixerNormal.audioMixer = audio.masterMixer;
         audio.musicMixerMute = Blank<AudioMixerSnapshot>("Mute");
-        audio.musicMixerMute.audioMixer = audio.masterMixer;
         managers.AddComponent<OtherSettingsManager>();
         managers.AddComponent<UnitsDataManager>();
         managers.AddComponent<SinglePlayerDataManager>();

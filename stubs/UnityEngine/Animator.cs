@@ -105,7 +105,6 @@ namespace UnityEngine
     public enum AnimatorUpdateMode
     {
         Normal = 0,
-        AnimatePhysics = 1,
         UnscaledTime = 2
     }
 
@@ -154,11 +153,6 @@ namespace UnityEngine
         public void SetInteger(string name, int value)
         {
             _values[name] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            return (int)GetFloat(name);
         }
 
         public void SetFloat(string name, float value)
@@ -304,10 +298,7 @@ namespace UnityEngine.StandIn
         {
             If,
             IfNot,
-            Greater,
-            Less,
-            Equals,
-            NotEqual
+            Equals
         }
 
         public class Condition
@@ -407,14 +398,8 @@ namespace UnityEngine.StandIn
                     return value != 0f;
                 case Mode.IfNot:
                     return value == 0f;
-                case Mode.Greater:
-                    return value > condition.threshold;
-                case Mode.Less:
-                    return value < condition.threshold;
-                case Mode.Equals:
-                    return value == condition.threshold;
                 default:
-                    return value != condition.threshold;
+                    return value == condition.threshold;
             }
         }
     }

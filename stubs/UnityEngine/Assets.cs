@@ -30,7 +30,6 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length = 1f;
     }
 
     public class RuntimeAnimatorController : Object

@@ -64,19 +64,9 @@ namespace UnityEngine
             return _gameObject.GetComponentInChildren<T>();
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return _gameObject.GetComponentInChildren<T>(includeInactive);
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return _gameObject.GetComponentsInChildren<T>();
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            return _gameObject.GetComponentsInChildren<T>(includeInactive);
         }
 
         public T GetComponentInParent<T>()
@@ -139,8 +129,6 @@ namespace UnityEngine
         internal bool started;
         internal List<Coroutine> coroutines = new List<Coroutine>();
 
-        public bool useGUILayout;
-
         public void Invoke(string methodName, float time)
         {
             Engine.AddInvoke(this, methodName, time, -1f);
@@ -202,25 +190,6 @@ namespace UnityEngine
                 {
                     Engine.FinishCoroutine(coroutine);
                 }
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine coroutine in coroutines.ToArray())
-            {
-                if (coroutine.stack.Count > 0 && coroutine.stack.ToArray()[coroutine.stack.Count - 1] == routine)
-                {
-                    Engine.FinishCoroutine(coroutine);
-                }
-            }
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                Engine.FinishCoroutine(routine);
             }
         }
 

@@ -39,7 +39,6 @@ namespace UnityEngine.EventSystems
     {
         // The object that received the press.
         public GameObject pointerPress;
-        public Vector2 position;
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
@@ -48,8 +47,6 @@ namespace UnityEngine.EventSystems
 
     public enum EventTriggerType
     {
-        PointerEnter = 0,
-        PointerExit = 1,
         PointerDown = 2,
         PointerUp = 3,
         PointerClick = 4
@@ -152,11 +149,6 @@ namespace UnityEngine.StandIn
             handled |= ExecuteUpward<IPointerUpHandler>(target, h => h.OnPointerUp(eventData)) != null;
             handled |= ExecuteUpward<IPointerClickHandler>(target, h => h.OnPointerClick(eventData)) != null;
             return handled;
-        }
-
-        public static bool Tap(Component target)
-        {
-            return target != null && Tap(target.gameObject);
         }
 
         // Wires a method without parameters to an event that passes one (an EventTrigger's

@@ -43,7 +43,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return _transform; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return _activeSelf; } }
 
         public bool activeInHierarchy
@@ -146,11 +145,6 @@ namespace UnityEngine
                     yield return component;
                 }
             }
-        }
-
-        internal List<Component> AllComponents()
-        {
-            return _components;
         }
 
         public T GetComponent<T>()

@@ -20,7 +20,6 @@ namespace UnityEngine.Networking
 
         public bool dontDestroyOnLoad = true;
         public string networkAddress = "localhost";
-        public int networkPort = 7777;
         public string offlineScene = string.Empty;
         public string onlineScene = string.Empty;
         public GameObject playerPrefab;
@@ -69,11 +68,9 @@ namespace UnityEngine.Networking
             HostStarting();
             NetworkState.serverActive = true;
             ServerStarted();
-            NetworkConnection local = new NetworkConnection(0, "localClient", false);
+            NetworkConnection local = new NetworkConnection(0, false);
             NetworkState.localConnection = local;
             client = new NetworkClient(local);
-            client.serverIp = "localhost";
-            client.serverPort = networkPort;
             NetworkState.client = client;
 
             bool changing = !string.IsNullOrEmpty(onlineScene) && onlineScene != SceneManager.GetActiveScene().name;
@@ -102,11 +99,9 @@ namespace UnityEngine.Networking
                 return client;
             }
             CommandWeaver.PatchCommands();
-            NetworkConnection connection = new NetworkConnection(1, networkAddress, false);
+            NetworkConnection connection = new NetworkConnection(1, false);
             NetworkState.localConnection = connection;
             client = new NetworkClient(connection);
-            client.serverIp = networkAddress;
-            client.serverPort = networkPort;
             NetworkState.client = client;
             ClientStarted(client);
             return client;

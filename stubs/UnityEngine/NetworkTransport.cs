@@ -14,22 +14,11 @@ namespace UnityEngine.Networking
 {
     public enum QosType
     {
-        Unreliable = 0,
-        UnreliableFragmented = 1,
-        UnreliableSequenced = 2,
-        Reliable = 3,
-        ReliableFragmented = 4,
-        ReliableSequenced = 5,
-        StateUpdate = 6,
-        ReliableStateUpdate = 7,
-        AllCostDelivery = 8
+        Unreliable = 0
     }
 
     public enum NetworkEventType
     {
-        DataEvent = 0,
-        ConnectEvent = 1,
-        DisconnectEvent = 2,
         Nothing = 3,
         BroadcastEvent = 4
     }
@@ -39,16 +28,8 @@ namespace UnityEngine.Networking
     {
         Ok = 0,
         WrongHost = 1,
-        WrongConnection = 2,
-        WrongChannel = 3,
-        NoResources = 4,
-        BadMessage = 5,
-        Timeout = 6,
         MessageToLong = 7,
         WrongOperation = 8,
-        VersionMismatch = 9,
-        CRCMismatch = 10,
-        DNSFailure = 11,
         UsageError = 12
     }
 
@@ -65,15 +46,10 @@ namespace UnityEngine.Networking
             _channels.Add(value);
             return (byte)(_channels.Count - 1);
         }
-
-        public int ChannelCount { get { return _channels.Count; } }
     }
 
     public class HostTopology
     {
-        private readonly ConnectionConfig _defaultConfig;
-        private readonly int _maxDefaultConnections;
-
         public HostTopology(ConnectionConfig defaultConfig, int maxDefaultConnections)
         {
             if (defaultConfig == null)
@@ -84,17 +60,11 @@ namespace UnityEngine.Networking
             {
                 throw new ArgumentOutOfRangeException("maxDefaultConnections", "Number of connections should be > 0 and < 65535");
             }
-            _defaultConfig = defaultConfig;
-            _maxDefaultConnections = maxDefaultConnections;
         }
-
-        public ConnectionConfig DefaultConfig { get { return _defaultConfig; } }
-        public int MaxDefaultConnections { get { return _maxDefaultConnections; } }
     }
 
     public static class NetworkTransport
     {
-        internal const string LocalAddress = "127.0.0.1";
         internal const int MaxBroadcastMessageSize = 1024;
         private const int FirstEphemeralPort = 49152;
 
@@ -251,11 +221,6 @@ namespace UnityEngine.Networking
         public static void StopBroadcastDiscovery()
         {
             _broadcast = null;
-        }
-
-        public static bool IsBroadcastDiscoveryRunning()
-        {
-            return _broadcast != null;
         }
 
         // Only broadcasts arrive here: BroadcastEvent with receivedSize the message's size (the

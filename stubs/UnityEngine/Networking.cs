@@ -32,7 +32,7 @@ namespace UnityEngine.Networking
     }
 
     [Serializable]
-    public struct NetworkInstanceId : IEquatable<NetworkInstanceId>
+    public struct NetworkInstanceId
     {
         private readonly uint _value;
 
@@ -42,41 +42,6 @@ namespace UnityEngine.Networking
         }
 
         public uint Value { get { return _value; } }
-
-        public bool IsEmpty()
-        {
-            return _value == 0;
-        }
-
-        public bool Equals(NetworkInstanceId other)
-        {
-            return _value == other._value;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is NetworkInstanceId && Equals((NetworkInstanceId)obj);
-        }
-
-        public override int GetHashCode()
-        {
-            return (int)_value;
-        }
-
-        public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b)
-        {
-            return a._value == b._value;
-        }
-
-        public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b)
-        {
-            return a._value != b._value;
-        }
-
-        public override string ToString()
-        {
-            return _value.ToString();
-        }
     }
 
     // One end of a link between this process and a peer: on the server, a client's connection
@@ -84,38 +49,23 @@ namespace UnityEngine.Networking
     // with StartClient, its connection to the server.
     public class NetworkConnection
     {
-        public int hostId;
         public int connectionId;
-        public bool isReady;
-        public string address;
 
         internal bool connected;
         internal bool remote;
         internal GameObject playerObject;
 
-        internal NetworkConnection(int connectionId, string address, bool remote)
+        internal NetworkConnection(int connectionId, bool remote)
         {
             this.connectionId = connectionId;
-            this.address = address;
             this.remote = remote;
             connected = true;
-            isReady = true;
-        }
-
-        public bool isConnected { get { return connected; } }
-
-        public override string ToString()
-        {
-            return string.Format("hostId: {0} connectionId: {1} isReady: {2}", hostId, connectionId, isReady);
         }
     }
 
     public class NetworkClient
     {
         private readonly NetworkConnection _connection;
-
-        public string serverIp;
-        public int serverPort;
 
         internal NetworkClient(NetworkConnection connection)
         {
@@ -138,12 +88,10 @@ namespace UnityEngine.Networking
 
     public sealed class NetworkIdentity : MonoBehaviour
     {
-        public bool serverOnly;
         public bool localPlayerAuthority;
 
         internal uint netIdValue;
         internal bool onServer;
-        internal bool onClient;
         internal bool localPlayer;
         internal bool authority;
         internal bool player;
@@ -153,7 +101,6 @@ namespace UnityEngine.Networking
 
         public NetworkInstanceId netId { get { return new NetworkInstanceId(netIdValue); } }
         public bool isServer { get { return onServer && netIdValue != 0 && NetworkState.serverActive; } }
-        public bool isClient { get { return onClient && netIdValue != 0; } }
         public bool isLocalPlayer { get { return localPlayer; } }
         public bool hasAuthority { get { return authority; } }
 
@@ -167,7 +114,6 @@ namespace UnityEngine.Networking
         {
             netIdValue = 0;
             onServer = false;
-            onClient = false;
             localPlayer = false;
             authority = false;
             player = false;
@@ -199,11 +145,6 @@ namespace UnityEngine.Networking
         public bool isServer
         {
             get { NetworkIdentity id = identity; return id != null && id.isServer; }
-        }
-
-        public bool isClient
-        {
-            get { NetworkIdentity id = identity; return id != null && id.isClient; }
         }
 
         public bool isLocalPlayer
@@ -398,7 +339,6 @@ namespace UnityEngine.Networking
             {
                 return;
             }
-            identity.onClient = true;
             foreach (NetworkBehaviour behaviour in behaviours)
             {
                 Each(new NetworkBehaviour[] { behaviour }, b => b.OnStartClient());

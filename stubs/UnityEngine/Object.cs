@@ -122,35 +122,15 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Clone(original, null, null, null);
+            return (T)Clone(original, null, null);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)Clone(original, position, rotation, null);
+            return (T)Clone(original, position, rotation);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Clone(original, position, rotation, parent);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Clone(original, null, null, parent);
-        }
-
-        public static Object Instantiate(Object original)
-        {
-            return Clone(original, null, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Clone(original, position, rotation, null);
-        }
-
-        private static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent)
+        private static Object Clone(Object original, Vector3? position, Quaternion? rotation)
         {
             if (IsNull(original))
             {
@@ -180,10 +160,6 @@ namespace UnityEngine
                     {
                         RemapFields(pair.Value, map);
                     }
-                }
-                if (parent != null)
-                {
-                    clone.transform.SetParent(parent, false);
                 }
                 if (position.HasValue)
                 {

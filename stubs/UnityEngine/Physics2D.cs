@@ -12,7 +12,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         private bool _isTrigger;
-        private Vector2 _offset;
 
         // The first collider made hooks the physics step into the frame loop.
         static Collider2D()
@@ -44,26 +43,9 @@ namespace UnityEngine
             set { _isTrigger = value; }
         }
 
-        public Vector2 offset
-        {
-            get { return _offset; }
-            set { _offset = value; }
-        }
-
-        // The world-space box around the shape, flat in z.
-        public Bounds bounds
-        {
-            get
-            {
-                Vector2 center = worldCenter;
-                Vector2 half = worldExtents;
-                return new Bounds(new Vector3(center.x, center.y, transform.position.z), new Vector3(half.x * 2f, half.y * 2f, 0f));
-            }
-        }
-
         internal Vector2 worldCenter
         {
-            get { return transform.TransformPoint(_offset); }
+            get { return transform.position; }
         }
 
         internal virtual Vector2 worldExtents

@@ -7,33 +7,22 @@ namespace UnityEngine.Purchasing
     public enum ProductType
     {
         Consumable,
-        NonConsumable,
-        Subscription
+        NonConsumable
     }
 
     public enum AndroidStore
     {
-        GooglePlay,
-        AmazonAppStore,
-        NotSpecified
+        GooglePlay
     }
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
-        ExistingPurchasePending,
-        ProductUnavailable,
-        SignatureInvalid,
-        UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
+        UserCancelled
     }
 
     public enum InitializationFailureReason
@@ -105,18 +94,15 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, string storeSpecificId, ProductType type)
+        public ProductDefinition(string id, string storeSpecificId)
         {
             this.id = id;
             this.storeSpecificId = storeSpecificId;
-            this.type = type;
         }
 
         public string id { get; private set; }
 
         public string storeSpecificId { get; private set; }
-
-        public ProductType type { get; private set; }
     }
 
     public class ProductMetadata
@@ -152,11 +138,6 @@ namespace UnityEngine.Purchasing
         internal ProductCollection(Product[] products)
         {
             _products = products;
-        }
-
-        public Product[] all
-        {
-            get { return _products; }
         }
 
         public Product WithID(string id)
@@ -198,7 +179,7 @@ namespace UnityEngine.Purchasing
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
             products.RemoveAll(p => p.id == id);
-            products.Add(new ProductDefinition(id, id, type));
+            products.Add(new ProductDefinition(id, id));
             return this;
         }
     }
@@ -240,10 +221,7 @@ namespace UnityEngine.Purchasing
             {
                 products[i] = new Product(builder.products[i], new ProductMetadata("$" + (i + 1) + ".99"));
             }
-            var controller = new StandInStoreController(listener, new ProductCollection(products));
-            UnityEngine.StandIn.Host.storeListener = listener;
-            UnityEngine.StandIn.Host.storeController = controller;
-            listener.OnInitialized(controller, new StandInExtensionProvider());
+            listener.OnInitialized(new StandInStoreController(listener, new ProductCollection(products)), new StandInExtensionProvider());
         }
     }
 
@@ -295,22 +273,14 @@ namespace UnityEngine.Purchasing
 
 namespace UnityEngine.StandIn
 {
-    using UnityEngine.Purchasing;
-
     public static partial class Host
     {
         // Only a test sets this; the game never approves its own purchases.
         public static bool storeApprovesPurchases;
 
-        internal static IStoreListener storeListener;
-
-        internal static IStoreController storeController;
-
         public static void ResetStore()
         {
             storeApprovesPurchases = false;
-            storeListener = null;
-            storeController = null;
         }
     }
 }

@@ -1,34 +1,26 @@
 // Plain stand-in of the Unity engine (not Unity's code): Renderer and SpriteRenderer. Nothing is
-// drawn; a renderer keeps what the scripts set on it, and its bounds come from its transform's
-// position and the size the scene builder gives it (1x1 unless set), scaled by lossyScale.
+// drawn; a renderer keeps what the scripts set on it, and the size of its bounds comes from the
+// size the scene builder gives it (1x1 unless set), scaled by lossyScale.
 
 namespace UnityEngine
 {
     public class Renderer : Component
     {
-        private bool _enabled = true;
-
-        public bool enabled
-        {
-            get { return _enabled; }
-            set { _enabled = value; }
-        }
-
         // The size that is drawn, in the object's local units, before scaling.
         internal virtual Vector2 localSize
         {
             get { return Vector2.one; }
         }
 
-        // The world-space box around what is drawn: centred on the transform's position, the local
-        // size scaled by lossyScale (mirroring doesn't make it negative), flat in z.
+        // The size of the world-space box around what is drawn: the local size scaled by lossyScale
+        // (mirroring doesn't make it negative), flat in z.
         public Bounds bounds
         {
             get
             {
                 Vector3 scale = transform.lossyScale;
                 Vector2 size = localSize;
-                return new Bounds(transform.position, new Vector3(Mathf.Abs(size.x * scale.x), Mathf.Abs(size.y * scale.y), 0f));
+                return new Bounds(new Vector3(Mathf.Abs(size.x * scale.x), Mathf.Abs(size.y * scale.y), 0f));
             }
         }
     }

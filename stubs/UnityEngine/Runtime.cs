@@ -13,9 +13,7 @@ namespace UnityEngine
 
         public static float time { get { return (float)(Engine.inFixedStep ? Engine.fixedTime : Engine.time); } }
         public static float deltaTime { get { return Engine.inFixedStep ? fixedDeltaTime : Engine.deltaTime; } }
-        public static float unscaledTime { get { return (float)Engine.unscaledTime; } }
         public static float unscaledDeltaTime { get { return Engine.unscaledDeltaTime; } }
-        public static float fixedTime { get { return (float)Engine.fixedTime; } }
 
         public static float fixedDeltaTime
         {

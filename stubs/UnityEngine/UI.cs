@@ -52,11 +52,6 @@ namespace UnityEngine.Events
             _listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            _listeners.Remove(call);
-        }
-
         public void Invoke()
         {
             foreach (Delegate listener in _listeners.ToArray())
@@ -71,11 +66,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             _listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            _listeners.Remove(call);
         }
 
         public void Invoke(T0 arg0)
@@ -130,10 +120,7 @@ namespace UnityEngine.UI
     {
         public enum Type
         {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
+            Simple
         }
 
         public Sprite sprite;
