@@ -1541,31 +1541,37 @@ namespace MultiplayerMode
 		protected void IncreaseAttackRangeBuffLevelByOne()
 		{
 			_attackRangeBuffLevel ++;
+			SetAttackRangeBuff();
 		}
 		
 		protected void DecreaseAttackRangeBuffLevelByOne()
 		{
 			_attackRangeBuffLevel --;
+			SetAttackRangeBuff();
 		}
 		
 		protected void IncreaseAttackRangeBuffLevelByTwo()
 		{
 			_attackRangeBuffLevel += 2;
+			SetAttackRangeBuff();
 		}
 		
 		protected void DecreaseAttackRangeBuffLevelByTwo()
 		{
 			_attackRangeBuffLevel -= 2;
+			SetAttackRangeBuff();
 		}
 		
 		protected void IncreaseAttackRangeBuffLevelByThree()
 		{
 			_attackRangeBuffLevel += 3;
+			SetAttackRangeBuff();
 		}
 		
 		protected void DecreaseAttackRangeBuffLevelByThree()
 		{
 			_attackRangeBuffLevel -= 3;
+			SetAttackRangeBuff();
 		}
 		
 		protected void SetAttackRangeBuff()

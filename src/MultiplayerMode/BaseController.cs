@@ -313,13 +313,27 @@ public class BaseController : NetworkBehaviour
     [Command]
     protected void CmdSetUpForUpgradePortal(NetworkInstanceId selectedPortalID)
         {
-        ClientScene.FindLocalObject(selectedPortalID).GetComponent<BasePortal>().SetUpForUpgradePortal();
+        GameObject portal = ClientScene.FindLocalObject(selectedPortalID);
+
+        if (portal == null || portal.GetComponent<BasePortal>().owner != player)
+            {
+            return;
+            }
+
+        portal.GetComponent<BasePortal>().SetUpForUpgradePortal();
         }
 
     [Command]
     protected void CmdSetUpForSellPortal(NetworkInstanceId selectedPortalID)
         {
-        ClientScene.FindLocalObject(selectedPortalID).GetComponent<BasePortal>().SetUpForSellPortal();
+        GameObject portal = ClientScene.FindLocalObject(selectedPortalID);
+
+        if (portal == null || portal.GetComponent<BasePortal>().owner != player)
+            {
+            return;
+            }
+
+        portal.GetComponent<BasePortal>().SetUpForSellPortal();
         }
 
     [Command(channel = 1)]

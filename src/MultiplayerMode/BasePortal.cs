@@ -68,6 +68,11 @@ namespace MultiplayerMode
 			get { return _myLevel; }
 		}
 
+		public PlayerList owner
+		{
+			get { return _owner; }
+		}
+
 		public PortalUpgradePanelDisplay myPortalUpgradePanelDisplay
 		{
 			get { return _myPortalUpgradePanelDisplay; }

@@ -459,13 +459,16 @@ namespace MultiplayerMode
 
       this._myHeroBlinkControlDisplay.UpdateHeroBlinkButtons();
 
-      if (this._gm.baseControllers[(int)this.owner].GetType().Equals(typeof(PlayerController)))
+      if (this.owner != PlayerList.Neutral && this._gm.baseControllers[(int)this.owner].GetType().Equals(typeof(PlayerController)))
       {
         this._myCurrentPlayerController = (PlayerController)this._gm.baseControllers[(int)this.owner];
         this._myCrystalTreePanelDisplay.myPlayerController = this._myCurrentPlayerController;
       }
 
-      this._gm.baseControllers[(int)this.owner].myCrystalTrees.Add(this);
+      if (this.owner != PlayerList.Neutral)
+      {
+        this._gm.baseControllers[(int)this.owner].myCrystalTrees.Add(this);
+      }
 
       this._gm.UpdateCrystalTreeCountsTexts();
 
@@ -515,6 +518,7 @@ namespace MultiplayerMode
 
       // Reset targets & myPortals
       this._targets = new List<BaseCharacter>();
+      this._firstTarget = null;
       this.myPortals = new List<BasePortal> (8);
 
       // Trigger Game Over Check

@@ -190,7 +190,8 @@ namespace MultiplayerMode
 
 			for (int i = 0; i < _maxPlayersNumber; i++)
 			{
-				heroIndices[i] = baseControllers[i].GetARandomHeroIndex();
+				if (baseControllers[i])
+					heroIndices[i] = baseControllers[i].GetARandomHeroIndex();
 			}
 		}
 
@@ -201,7 +202,8 @@ namespace MultiplayerMode
 			for (int i = 0, n = newHeroIndices.Length; i < n; i++)
 			{
 				heroIndices[i] = newHeroIndices[i];
-				baseControllers[i].myHeroIndex = newHeroIndices[i];
+				if (baseControllers[i])
+					baseControllers[i].myHeroIndex = newHeroIndices[i];
 			}
 		}
 		

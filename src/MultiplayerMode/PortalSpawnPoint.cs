@@ -62,6 +62,10 @@ namespace MultiplayerMode {
 
 			owner = (PlayerList)newOwnerInt;
 
+			if(owner == PlayerList.Neutral) {
+				return;
+			}
+
 			// Only an exact PlayerController type gets a controller and sprite update; a subclass
 			// fails this check, and the old controller stays null from the release step above.
 			if(_gm.baseControllers[(int)owner].GetType().Equals(typeof(PlayerController))) {
@@ -74,8 +78,7 @@ namespace MultiplayerMode {
                 }
 			}
 
-			// Every owner, Neutral included, is added, so the owner cast must index inside
-			// baseControllers.
+			// Every player is added; Neutral returned above.
 			_gm.baseControllers[(int)owner].myPortalSpawnPoints.Add(this);
 		}
 		#endregion

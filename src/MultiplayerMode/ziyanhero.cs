@@ -36,9 +36,9 @@ namespace MultiplayerMode
                 if (_skillTargets[i].CompareTag("MagicalGirl") && _skillTargets[i].GetType().Equals(typeof(BoxCollider2D)))
                 {
                     BaseCharacter tempTarget = _skillTargets[i].GetComponent<BaseCharacter>();
-                    // Retreating characters are skipped. Every other character found in the area
+                    // Allies and retreating characters are skipped. Every enemy found in the area
                     // takes the same damage.
-                    if (tempTarget.myState != CharacterState.Retreat)
+                    if (tempTarget.IsEnemy(_owner) && tempTarget.myState != CharacterState.Retreat)
                         tempTarget.TakeDamage(_myGameObject, _type, _attackDamage * _attackDamageBuff / 10, false);
                 }
             }

@@ -50,8 +50,9 @@ public class MultiplayerMatchTests : GameTest
         return Host.Find<CrystalTree>("Map/CrystalTreeGroup" + index + "/CrystalTree" + index);
     }
 
-    // A new profile hosts the map, Bob joins the lobby, and Alice starts the game.
-    void StartMatch(int map)
+    // A new profile hosts the map, Bob joins the lobby, and Alice starts the game (Bob may leave
+    // as it fades in).
+    void StartMatch(int map, bool bobLeaves = false)
     {
         StartAtMainMenu();
         CreateProfile();
@@ -66,6 +67,10 @@ public class MultiplayerMatchTests : GameTest
         Assert.True(Host.RemoteCommand(Host.RemotePlayer(_bob).GetComponent<NorvinixNetworkLobbyPlayer>(), "CmdSetPlayerName", "Bob"));
         Host.Advance(1f);
         Click(Menu + "LobbyPanel/StartGameButton");
+        if (bobLeaves)
+        {
+            Host.DisconnectRemoteClient(_bob);
+        }
         Assert.True(Host.RunUntil(() => Scene == Scenes.MultiplayerMapScenes[map], 2f));
     }
 
@@ -208,6 +213,16 @@ public class MultiplayerMatchTests : GameTest
         Assert.All(Enumerable.Range(0, 6), i => Assert.Equal(PlayerList.Neutral, Tree(i).owner));
     }
 
+    // Bob's slot is empty when the map loads: Alice's selection still opens.
+    [Fact]
+    public void TheMapSetsUpTheSelectionWhenBobLeftAsItStarted()
+    {
+        StartMatch(1, true);
+        Assert.True(Host.RunUntil(() => IsOpen(SelectionPanel), 10f));
+        Assert.Equal(PlayerList.Player1, Alice.player);
+        Assert.Contains(Master.heroIndices[0], new[] { 0, 1 });
+    }
+
     // Job 2.
     [Fact]
     public void SelectionEndsWhenBothConfirmAndEachPlayerStartsOnATreeWithItsHero()
@@ -291,6 +306,11 @@ public class MultiplayerMatchTests : GameTest
         Assert.Same(aliceTree.targetCrystalTrees[aliceWay].gameObject, aliceTree.targetCrystalTree);
         Assert.Same(bobTree.targetCrystalTrees[bobWay].gameObject, bobTree.targetCrystalTree);
 
+        // Bob's game can't sell Alice's portal.
+        Assert.True(Host.RemoteCommand(Bob, "CmdSetUpForSellPortal", alicePortal.netId));
+        Host.Advance(1f);
+        Assert.Contains(alicePortal, aliceTree.myPortals);
+
         Tap(alicePoint + "/Portal0(Clone)");
         Click(panel + "Sell Button");
         Click(panel + "Sell Confirm Button");
@@ -299,6 +319,8 @@ public class MultiplayerMatchTests : GameTest
         Host.Advance(3f);
         Assert.Null(Host.Find(alicePoint + "/Portal0(Clone)"));
         Assert.Empty(bobPoint.GetComponentsInChildren<BasePortal>());
+        // Nor one that is gone.
+        Assert.True(Host.RemoteCommand(Bob, "CmdSetUpForSellPortal", bobPortal.netId));
     }
 
     // Job 4.
