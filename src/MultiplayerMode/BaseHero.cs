@@ -182,8 +182,8 @@ namespace MultiplayerMode{
 			_myHeadUpDisplay.UpdateXpBarIamge((float)_levelUpTimer / _secondsToLevelUp);
 			if(_levelUpTimer >= _secondsToLevelUp){
 				_isLevelingUp = true;
-				CmdLevelUp();
 				_levelUpTimer = 0;
+				CmdLevelUp();
 			}
 		}
 		protected override void UpdateHealthBar(){

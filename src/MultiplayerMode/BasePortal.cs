@@ -49,6 +49,7 @@ namespace MultiplayerMode
 		protected Transform _mySpritesTransform;
 		protected SpriteRenderer _myInnerVortexSpriteRenderer;
 		protected SpriteRenderer _myOuterVortexSpriteRenderer;
+		protected Coroutine _myChangePortalSpriteCoroutine;
 
 		protected PortalUpgradePanelDisplay _myPortalUpgradePanelDisplay;
 
@@ -297,16 +298,19 @@ namespace MultiplayerMode
 		#region Server
 		protected void UpgradePortal()
 		{
-			StopCoroutine ("ChangePortalSprite");
+			if (_myChangePortalSpriteCoroutine != null)
+			{
+				StopCoroutine (_myChangePortalSpriteCoroutine);
+			}
 
 			// At level three the default branch returns before the increment, which keeps three as
 			// the cap.
 			switch (_myLevel) {
 				case 1:
-					StartCoroutine (ChangePortalSprite (1.0f, 0.9f, new Color (0.0f, 0.53f, 0.53f, 1.0f), new Color (0.0f, 0.5f, 0.5f, 1.0f)));
+					_myChangePortalSpriteCoroutine = StartCoroutine (ChangePortalSprite (1.0f, 0.9f, new Color (0.0f, 0.53f, 0.53f, 1.0f), new Color (0.0f, 0.5f, 0.5f, 1.0f)));
 					break;
 				case 2:
-					StartCoroutine (ChangePortalSprite (1.1f, 1.0f, new Color (0.0f, 0.56f, 0.56f, 1.0f), new Color (0.0f, 0.53f, 0.53f, 1.0f)));
+					_myChangePortalSpriteCoroutine = StartCoroutine (ChangePortalSprite (1.1f, 1.0f, new Color (0.0f, 0.56f, 0.56f, 1.0f), new Color (0.0f, 0.53f, 0.53f, 1.0f)));
 					break;
 				 default:
 					Debug.LogError ("Level is wrong!");

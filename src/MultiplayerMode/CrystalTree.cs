@@ -488,19 +488,19 @@ namespace MultiplayerMode
       switch (this.owner)
       {
         case PlayerList.Player1:
-          StartCoroutine(ChangeSpriteColor(0f));
+          StartCoroutine("ChangeSpriteColor", 0f);
           break;
         case PlayerList.Player2:
-          StartCoroutine(ChangeSpriteColor(1f));
+          StartCoroutine("ChangeSpriteColor", 1f);
           break;
         case PlayerList.Player3:
-          StartCoroutine(ChangeSpriteColor(0.25f));
+          StartCoroutine("ChangeSpriteColor", 0.25f);
           break;
         case PlayerList.Player4:
-          StartCoroutine(ChangeSpriteColor(0.75f));
+          StartCoroutine("ChangeSpriteColor", 0.75f);
           break;
         default:
-          StartCoroutine(ChangeSpriteColor(0.5f));
+          StartCoroutine("ChangeSpriteColor", 0.5f);
           break;
       }
 
