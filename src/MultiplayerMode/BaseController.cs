@@ -247,7 +247,7 @@ public class BaseController : NetworkBehaviour
 
         GameObject portalSpawnPoint = ClientScene.FindLocalObject(portalSpawnPointNID);
 
-        if (portalSpawnPoint == null || portalSpawnPoint.GetComponent<PortalSpawnPoint>() == null)
+        if (portalSpawnPoint == null || portalSpawnPoint.GetComponent<PortalSpawnPoint>() == null || portalSpawnPoint.GetComponent<PortalSpawnPoint>().owner != player)
             {
             return;
             }

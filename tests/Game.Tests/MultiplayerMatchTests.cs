@@ -279,6 +279,8 @@ public class MultiplayerMatchTests : GameTest
         Assert.Equal(400, Crystals());
         PortalSpawnPoint bobPoint = Bob.myPortalSpawnPoints[0];
         Assert.True(Host.RemoteCommand(Bob, "CmdSpawnAPortal", 3, bobPoint.netId, 0));
+        Assert.True(Host.RemoteCommand(Bob, "CmdSpawnAPortal", 3, Alice.myPortalSpawnPoints[0].netId, 1));
+        Assert.Empty(Alice.myPortalSpawnPoints[0].GetComponentsInChildren<BasePortal>());
         Assert.True(Host.RemoteCommand(Bob, "CmdSpawnAPortal", 3, bobPoint.netId, 1));
         BasePortal alicePortal = Host.Find<BasePortal>(alicePoint + "/Portal0(Clone)");
         BasePortal bobPortal = Assert.Single(bobPoint.GetComponentsInChildren<BasePortal>());
