@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Audio;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System;
 using UnityEngine.SceneManagement;
@@ -73,8 +74,19 @@ public class GameAudioManager : MonoBehaviour
             // Load SettingData File.
             BinaryFormatter binaryFormatter = new BinaryFormatter();
             FileStream audioSettingData = File.Open(Application.persistentDataPath + "/Logo.png", FileMode.Open);
-            _myAudioSettingData = (AudioSettingData)binaryFormatter.Deserialize(audioSettingData);
-            audioSettingData.Close();
+            try
+            {
+                _myAudioSettingData = (AudioSettingData)binaryFormatter.Deserialize(audioSettingData);
+            }
+            catch (SerializationException)
+            {
+                // A corrupt file is replaced as a missing one is.
+                return false;
+            }
+            finally
+            {
+                audioSettingData.Close();
+            }
             return true;
         }
         else

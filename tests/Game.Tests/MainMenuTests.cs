@@ -146,6 +146,30 @@ public class MainMenuTests : GameTest
         Assert.True(Host.Find<Toggle>(panel + "DifficultyToggles/easy").isOn);
     }
 
+    [Fact]
+    public void ACutOffAudioSettingsFileIsReplacedAndTheMusicToggleIsSaved()
+    {
+        // The settings file of an earlier run, cut off as by a crash while it was saved.
+        StartAtMainMenu();
+        string settings = Path.Combine(saveFolder, "Logo.png");
+        byte[] saved = File.ReadAllBytes(settings);
+        File.WriteAllBytes(settings, saved[..(saved.Length / 2)]);
+
+        RestartGame();
+        CreateProfile("Alice");
+        Click(Menu + "StartPanel/ConfigurationButton");
+        string panel = Menu + "ConfigurationPanel/";
+        Assert.True(Host.Find<Toggle>(panel + "MusicToggle").isOn);
+        Click(panel + "MusicToggle");
+        float musicVolume;
+        GameAudioManager.singleton.masterMixer.GetFloat("MusicVol", out musicVolume);
+        Assert.Equal(-80f, musicVolume);
+
+        RestartGame();
+        Click(Menu + "StartPanel/ConfigurationButton");
+        Assert.False(Host.Find<Toggle>(panel + "MusicToggle").isOn);
+    }
+
     [Theory]
     [InlineData("SinglePlayerButton", "Menu_Single_Player")]
     [InlineData("MultiplayerButton", "Menu_Multiplayer")]
