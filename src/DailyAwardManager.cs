@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 public class DailyAwardManager : MonoBehaviour
@@ -71,8 +72,19 @@ public class DailyAwardManager : MonoBehaviour
             // Load DailyAwardData File.
             BinaryFormatter binaryFormatter = new BinaryFormatter();
             FileStream dailyAwardData = File.Open(Application.persistentDataPath + "/UI_Background.png", FileMode.Open);
-            _myDailyAwardData = (DailyAwardData)binaryFormatter.Deserialize(dailyAwardData);
-            dailyAwardData.Close();
+            try
+            {
+                _myDailyAwardData = (DailyAwardData)binaryFormatter.Deserialize(dailyAwardData);
+            }
+            catch (SerializationException)
+            {
+                // A corrupt file is replaced as a missing one is.
+                return false;
+            }
+            finally
+            {
+                dailyAwardData.Close();
+            }
             return true;
         }
         else

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System;
 
@@ -95,9 +96,20 @@ public class GameDataManager : MonoBehaviour {
             // Load GameData File.
             BinaryFormatter binaryFormatter = new BinaryFormatter();
             FileStream gameData = File.Open(Application.persistentDataPath + "/AppIcon.png", FileMode.Open);
-            _myGameData = (GameData)binaryFormatter.Deserialize(gameData);
-            _currentPlayerProfile = _myGameData.playerProfiles[_myGameData.currentPlayerProfileIndex];
-            gameData.Close();
+            try
+            {
+                _myGameData = (GameData)binaryFormatter.Deserialize(gameData);
+                _currentPlayerProfile = _myGameData.playerProfiles[_myGameData.currentPlayerProfileIndex];
+            }
+            catch (SerializationException)
+            {
+                // A corrupt file is replaced as a missing one is.
+                return false;
+            }
+            finally
+            {
+                gameData.Close();
+            }
             return true;
         }
         else

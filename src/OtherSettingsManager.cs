@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 public class OtherSettingsManager : MonoBehaviour
@@ -48,8 +49,14 @@ public class OtherSettingsManager : MonoBehaviour
 		if (File.Exists (Application.persistentDataPath + "/UI_Button.png")) {
 			BinaryFormatter _binaryFormatter = new BinaryFormatter ();
 			FileStream _fileStream = File.Open (Application.persistentDataPath + "/UI_Button.png", FileMode.Open);
-			_myOtherSettingsData = (OtherSettingsData)_binaryFormatter.Deserialize (_fileStream);
-			_fileStream.Close ();
+			try {
+				_myOtherSettingsData = (OtherSettingsData)_binaryFormatter.Deserialize (_fileStream);
+			} catch (SerializationException) {
+				// A corrupt file is replaced as a missing one is.
+				return false;
+			} finally {
+				_fileStream.Close ();
+			}
 			return true;
 		} else {
 			return false;
