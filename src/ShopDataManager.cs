@@ -50,8 +50,11 @@ public class ShopDataManager : MonoBehaviour
 		if (File.Exists (Application.persistentDataPath + "/UI_Opening.png")) {
 			BinaryFormatter _binaryFormatter = new BinaryFormatter ();
 			FileStream _fileStream = File.Open (Application.persistentDataPath + "/UI_Opening.png", FileMode.Open);
-			_myShopData = (ShopData)_binaryFormatter.Deserialize (_fileStream);
-			_fileStream.Close ();
+			try {
+				_myShopData = (ShopData)_binaryFormatter.Deserialize (_fileStream);
+			} finally {
+				_fileStream.Close ();
+			}
 			return true;
 		} else {
 			return false;
