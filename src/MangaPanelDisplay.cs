@@ -119,6 +119,7 @@ public class MangaPanelDisplay : MonoBehaviour
         {
             if (_nextPagePrefab == null)
             {
+                _canTap = true;
                 return;
             }
             _currentSinglePageDisplay.FadeOut();
