@@ -139,6 +139,7 @@ public class NorvinixNetworkDiscovery : MonoBehaviour
 
 		// Start receive host info.
 		myHostInfoList = new List<HostInfo> ();
+		_msgInBuffer = new byte[MAX_BROADCAST_MSG_SIZE];
 		NetworkTransport.SetBroadcastCredentials (_hostID, _broadcastKey, _broadcastVersion, _broadcastSubVersion, out _error);
 
 		_running = true;
