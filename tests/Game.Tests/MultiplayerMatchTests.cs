@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using MultiplayerMode;
 using UnityEngine;
@@ -348,6 +349,50 @@ public class MultiplayerMatchTests : GameTest
         Assert.True(Host.RunUntil(() => neutral.owner == PlayerList.Player1, 60f));
         Assert.Equal("2", TextOf(HUD + "Player1CrystalTreeCountText"));
         Assert.Contains(neutral, Alice.myCrystalTrees);
+    }
+
+    // Bob's ZiYan strikes around her target with her skill: Alice's Flame units come for his tree,
+    // and his Frozen beside them never lose her flame 70 × 2/10 × 1/1.2 → 11.
+    [Fact]
+    public void BobsZiYanSkillSparesHisOwnUnits()
+    {
+        StartPlay(0, 4);
+        CrystalTree bobTree = Bob.myCrystalTrees[0];
+        CrystalTree aliceTree = bobTree.targetCrystalTrees.First(t => t != null && t.owner == PlayerList.Neutral);
+        Capture(aliceTree, PlayerList.Player1);
+        foreach (PortalSpawnPoint point in Alice.myPortalSpawnPoints.Where(p => p.myCrystalTree == aliceTree).ToArray())
+        {
+            BuildPortal(point, 0);
+        }
+        foreach (PortalSpawnPoint point in Bob.myPortalSpawnPoints.ToArray())
+        {
+            Assert.True(Host.RemoteCommand(Bob, "CmdSpawnAPortal", 3, point.netId, 1));
+        }
+        Tap(PathOf(aliceTree));
+        Click(PathOf(aliceTree) + "/CrystalTreePanel/ButtonPanel/DirectionButton" + Array.IndexOf(aliceTree.targetCrystalTrees, bobTree));
+
+        Dictionary<BaseCharacter, int> health = new Dictionary<BaseCharacter, int>();
+        List<int> losses = new List<int>();
+        int skills = 0;
+        string clip = "";
+        Assert.True(Host.RunUntil(() =>
+        {
+            foreach (FrozenCharacter unit in GameObject.FindGameObjectsWithTag("MagicalGirl").Select(u => u.GetComponent<BaseCharacter>()).OfType<FrozenCharacter>())
+            {
+                int before;
+                if (health.TryGetValue(unit, out before) && unit.CurHealth < before && unit.CurHealth > 0)
+                {
+                    losses.Add(before - unit.CurHealth);
+                }
+                health[unit] = unit.CurHealth;
+            }
+            string state = Bob.myHero.GetComponent<Animator>().currentStateName;
+            skills += state == "SkillClip" && clip != state ? 1 : 0;
+            clip = state;
+            return skills == 3;
+        }, 90f));
+        Assert.NotEmpty(losses);
+        Assert.DoesNotContain(11, losses);
     }
 
     // The unit cap: four portals summon one each every 5 s, and units live longer than the wait.
