@@ -365,24 +365,23 @@ public class CrystalTree : MonoBehaviour {
 		// threshold.
 		_curHealth = _maxHealth * 3 / 4;
 		UpdateHealthBar();
-		// StopCoroutine by string stops only coroutines started by string. The ones started below
-		// use the IEnumerator overload.
+		// StopCoroutine by string stops only coroutines started by string, as the ones below are.
 		StopCoroutine("ChangeSpriteColor");
 		switch (owner) {
 			case (PlayerList.Player1):
-				StartCoroutine(ChangeSpriteColor(0f));
+				StartCoroutine("ChangeSpriteColor", 0f);
 				break;
 			case (PlayerList.Player2):
-				StartCoroutine(ChangeSpriteColor(1f));
+				StartCoroutine("ChangeSpriteColor", 1f);
 				break;
 			case (PlayerList.Player3):
-				StartCoroutine(ChangeSpriteColor(0.25f));
+				StartCoroutine("ChangeSpriteColor", 0.25f);
 				break;
 			case (PlayerList.Player4):
-				StartCoroutine(ChangeSpriteColor(0.75f));
+				StartCoroutine("ChangeSpriteColor", 0.75f);
 				break;
 			default:
-				StartCoroutine(ChangeSpriteColor(0.5f));
+				StartCoroutine("ChangeSpriteColor", 0.5f);
 				break;
 		}
 		for (int x = 0; x < _myPortalSpawnPoints.Length; x++) {
@@ -398,15 +397,15 @@ public class CrystalTree : MonoBehaviour {
 
 		_gm.CheckCrystalTreeCount();
 
+		if (_gm.baseControllers[(int)owner].GetType().Equals(typeof(AIController))) {
+			ResetSwitchBetweenOffenceAndDefence();
+		}
+
 		// Don't play sound and shake if it is game initializing
 		if (_gm.gameInitializing) return;
 
 		onCrystalTreeChangeOwnerAudioSource.Play();
 		_myTBPanPinchZoom.ShakeCamera();
-
-		if (_gm.baseControllers[(int)owner].GetType().Equals(typeof(AIController))) {
-			ResetSwitchBetweenOffenceAndDefence();
-		}
 	}
 
 

@@ -232,24 +232,26 @@ public class BattleTests : BattleTest
         Assert.Equal(315, Crystals());
 
         // The AI (Stage_2.xml, normal: 500 crystals, types 6 and 7) builds at once and then
-        // spends on each income tick: its upkeep eats its tree's yield, its rate of 110 adds 30.
+        // spends on each income tick: its upkeep eats its tree's yield, its rate of 110 adds 30,
+        // and at the third the neutral tree it took adds (20 - 15) × 110/100 → 5.
         BaseController ai = Master.baseControllers[1];
         Host.Advance(1f);
         Assert.InRange(Tree(1).myPortals.Count, 3, 4);
         Assert.All(Tree(1).myPortals, portal => Assert.Contains(portal.characterIndex, new[] { 6, 7 }));
-        Assert.Equal(500 + 3 * 30, ai.magicalCrystal + PaidFor(Tree(1)));
+        Assert.Equal(500 + 3 * 30 + 5, ai.magicalCrystal + PaidFor(Tree(1)));
         HashSet<GameObject> targets = new HashSet<GameObject>();
         for (int i = 0; i < 12; i++)
         {
             Host.Advance(7f);
             targets.Add(Tree(1).targetCrystalTree);
         }
-        // From 04 : 14 it takes the neutral trees, which add to its income and take portals too.
+        // From 04 : 17 it takes the neutral trees, which add to its income and take portals too.
         RunClockTo("02 : 29");
         Assert.Contains(Tree(1).myPortals, portal => portal.myLevel > 1);
         // Every 7 s it sends its tree's units at one of its neighbours, those it doesn't own or,
-        // once it owns them, those nearer the front.
-        Assert.True(targets.SetEquals(new[] { Tree(4).gameObject, Tree(5).gameObject }));
+        // once it owns them, those nearer the front; while the tree is at the front it keeps them
+        // home every other 10 s, from the start.
+        Assert.True(targets.SetEquals(new[] { Tree(1).gameObject, Tree(4).gameObject, Tree(5).gameObject }));
     }
 
     // Job 6.

@@ -123,7 +123,8 @@ public class CombatTests : BattleTest
         // The AI's flame units (armour 20: × 1/1.2) take frost 40 × 9/10 → 30 from Frozen, nature
         // 45 × 2/10 → 7 from Elf and normal 500/2 → 208 from tree 2, once the units took it, and
         // nothing else (a frame's loss is a sum of those); they deal flame 40 × 2/10 → 6 a hit to
-        // Frozen (armour 20). A unit killed before its 50 s are up retreats, and is gone 2.5 s later.
+        // Frozen (armour 20), less its regeneration (4 every 2 s) in a frame where both come. A
+        // unit killed before its 50 s are up retreats, and is gone 2.5 s later.
         Field field = new Field();
         BaseCharacter killed = null;
         Assert.True(field.Play(120f, () =>
@@ -139,7 +140,7 @@ public class CombatTests : BattleTest
         Assert.All(onAI, change => Assert.Contains(-change, SumsOf(7, 30, 208)));
         List<int> onFrozen = field.Changes(unit => unit is FrozenCharacter).Where(change => change < 0).ToList();
         Assert.NotEmpty(onFrozen);
-        Assert.All(onFrozen, change => Assert.Contains(-change, SumsOf(6)));
+        Assert.All(onFrozen, change => Assert.True(SumsOf(6).Contains(-change) || SumsOf(6).Contains(4 - change), change.ToString()));
         Assert.Equal(BaseCharacter.CharacterState.Retreat, killed.myState);
         Host.Advance(0.5f);
         Assert.Equal("Retreat", killed.GetComponent<Animator>().currentStateName);
