@@ -51,6 +51,7 @@ namespace SinglePlayerMode
         protected Transform _mySpritesTransform;
         protected SpriteRenderer _myInnerVortexSpriteRenderer;
         protected SpriteRenderer _myOuterVortexSpriteRenderer;
+        protected Coroutine _myChangePortalSpriteCoroutine;
         protected PortalUpgradePanelDisplay _myPortalUpgradePanelDisplay;
 
         public GameObject magicalGirl;
@@ -218,15 +219,18 @@ namespace SinglePlayerMode
         {
             // Stops a colour and scale tween still in progress so two cannot fight over the
             // sprites.
-            StopCoroutine("ChangePortalSprite");
+            if (_myChangePortalSpriteCoroutine != null)
+            {
+                StopCoroutine(_myChangePortalSpriteCoroutine);
+            }
 
             switch (_myLevel)
             {
                 case 1:
-                    StartCoroutine(ChangePortalSprite(1.0f, 0.9f, new Color(0, 0.53f, 0.53f, 1), new Color(0, 0.5f, 0.5f, 1)));
+                    _myChangePortalSpriteCoroutine = StartCoroutine(ChangePortalSprite(1.0f, 0.9f, new Color(0, 0.53f, 0.53f, 1), new Color(0, 0.5f, 0.5f, 1)));
                     break;
                 case 2:
-                    StartCoroutine(ChangePortalSprite(1.1f, 1.0f, new Color(0, 0.56f, 0.56f, 1), new Color(0, 0.53f, 0.53f, 1)));
+                    _myChangePortalSpriteCoroutine = StartCoroutine(ChangePortalSprite(1.1f, 1.0f, new Color(0, 0.56f, 0.56f, 1), new Color(0, 0.53f, 0.53f, 1)));
                     break;
                 default:
                     Debug.LogError("Level is wrong!");

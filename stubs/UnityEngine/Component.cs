@@ -193,6 +193,14 @@ namespace UnityEngine
             }
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine != null)
+            {
+                Engine.FinishCoroutine(routine);
+            }
+        }
+
         public void StopAllCoroutines()
         {
             foreach (Coroutine coroutine in coroutines.ToArray())
