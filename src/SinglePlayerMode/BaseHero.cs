@@ -176,7 +176,7 @@ namespace SinglePlayerMode {
 
         /// <summary>
         /// At the default 20 seconds per level, the bar fills one twentieth per tick. The timer
-        /// resets to 0 only after the level-up has been applied.
+        /// resets to 0 before the level-up is applied, so the level-up redraws an empty bar.
         /// </summary>
         protected void UpdateLevelUpTimer() {
             _levelUpTimer++;
@@ -185,8 +185,8 @@ namespace SinglePlayerMode {
             }
             if (_levelUpTimer >= _secondsToLevelUp) {
                 _isLevelingUp = true;
-                CmdLevelUp();
                 _levelUpTimer = 0;
+                CmdLevelUp();
             }
         }
 
