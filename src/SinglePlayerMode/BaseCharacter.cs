@@ -1610,29 +1610,33 @@ namespace SinglePlayerMode {
 		}
 
 		protected void IncreaseAttackRangeBuffLevelByOne() {
-			// These change only the level; the radius updates only when SetAttackRangeBuff is
-			// called.
 			_attackRangeBuffLevel++;
+			SetAttackRangeBuff();
 		}
 
 		protected void DecreaseAttackRangeBuffLevelByOne() {
 			_attackRangeBuffLevel--;
+			SetAttackRangeBuff();
 		}
 
 		protected void IncreaseAttackRangeBuffLevelByTwo() {
 			_attackRangeBuffLevel += 2;
+			SetAttackRangeBuff();
 		}
 
 		protected void DecreaseAttackRangeBuffLevelByTwo() {
 			_attackRangeBuffLevel -= 2;
+			SetAttackRangeBuff();
 		}
 
 		protected void IncreaseAttackRangeBuffLevelByThree() {
 			_attackRangeBuffLevel += 3;
+			SetAttackRangeBuff();
 		}
 
 		protected void DecreaseAttackRangeBuffLevelByThree() {
 			_attackRangeBuffLevel -= 3;
+			SetAttackRangeBuff();
 		}
 
 		protected void SetAttackRangeBuff() {

@@ -2,8 +2,8 @@ using UnityEngine;
 
 namespace SinglePlayerMode {
     /// <summary>
-    /// The skill hits every non-retreating character within radius 8 around the cached target
-    /// position, with no owner filter.
+    /// The skill hits every non-retreating enemy character within radius 8 around the cached
+    /// target position.
     /// </summary>
     public class ZiYanHero : FlameTypeHero {
         protected Collider2D[] _skillTargets;
@@ -27,7 +27,7 @@ namespace SinglePlayerMode {
             for (int i = 0, end = Mathf.Min(targetCount, 100); i < end; i++) {
                 if (_skillTargets[i].CompareTag("MagicalGirl") && _skillTargets[i].GetType().Equals(typeof(BoxCollider2D))) {
                     BaseCharacter target = _skillTargets[i].GetComponent<BaseCharacter>();
-                    if (target.myState != CharacterState.Retreat) {
+                    if (target.IsEnemy(_owner) && target.myState != CharacterState.Retreat) {
                         // Area damage is attack damage times buff divided by 10, and it respects
                         // defense.
                         target.TakeDamage(_myGameObject, _type, _attackDamage * _attackDamageBuff / 10, false);
