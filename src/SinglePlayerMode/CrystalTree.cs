@@ -393,6 +393,7 @@ public class CrystalTree : MonoBehaviour {
 		// Targets and portals gathered under the old owner are dropped. The portals have already
 		// been told of the change in the loop above.
 		_targets = new List<BaseCharacter>();
+		_firstTarget = null;
 		myPortals = new List<BasePortal>(8);
 
 		_gm.CheckCrystalTreeCount();
