@@ -459,14 +459,14 @@ namespace MultiplayerMode
 
       this._myHeroBlinkControlDisplay.UpdateHeroBlinkButtons();
 
-      if (this.owner != PlayerList.Neutral && this._gm.baseControllers[(int)this.owner].GetType().Equals(typeof(PlayerController)))
-      {
-        this._myCurrentPlayerController = (PlayerController)this._gm.baseControllers[(int)this.owner];
-        this._myCrystalTreePanelDisplay.myPlayerController = this._myCurrentPlayerController;
-      }
-
       if (this.owner != PlayerList.Neutral)
       {
+        if (this._gm.baseControllers[(int)this.owner].GetType().Equals(typeof(PlayerController)))
+        {
+          this._myCurrentPlayerController = (PlayerController)this._gm.baseControllers[(int)this.owner];
+          this._myCrystalTreePanelDisplay.myPlayerController = this._myCurrentPlayerController;
+        }
+
         this._gm.baseControllers[(int)this.owner].myCrystalTrees.Add(this);
       }
 
