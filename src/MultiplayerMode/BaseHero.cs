@@ -258,7 +258,7 @@ namespace MultiplayerMode{
 			_animator.SetInteger("State",0);
 			_animator.SetTrigger("Revive");
 			InvokeRepeating("HealthRegeneration",StaticVariables.healthRegenerationRate,StaticVariables.healthRegenerationRate);
-			_nextFlip = _gm.realGameTime + 5f;
+			_nextFlip = _gm.realGameTime + FLIP_FREQUENCY;
 			myState = CharacterState.Idle;
 			GetIntoMoveState();
 			if(hasAuthority && _myLevel < 10){

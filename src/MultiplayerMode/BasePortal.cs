@@ -272,8 +272,8 @@ namespace MultiplayerMode
 				if (_myController.CanSpawnAMagicalGirl () == true)
 				{
 					// Units appear a tenth of the way from the portal to the tree.
-					Vector3 Offset = Vector3.Lerp (_myTransform.position, _myCrystalTreeTransform.position, 0.1f);
-					GameObject magicalGirlGO = Instantiate (magicalGirl, Offset, Quaternion.identity);
+					Vector3 tempPosition = Vector3.Lerp (_myTransform.position, _myCrystalTreeTransform.position, 0.1f);
+					GameObject magicalGirlGO = Instantiate (magicalGirl, tempPosition, Quaternion.identity);
 
 					// The integer Range gives -10 to 10 inclusive.
 					magicalGirlGO.GetComponent<BaseCharacter> ().SetUpSyncVars (_myCrystalTreeScript.netId, (int)_owner,  Random.Range (-10, 11), _myLevel, _summonRate);

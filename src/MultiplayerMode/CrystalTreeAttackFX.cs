@@ -57,9 +57,9 @@ namespace MultiplayerMode
             _myTransform.position = new Vector3(initialPosition.x, initialPosition.y + startHeight, initialPosition.y);
             // Length is the 2D distance including the height change. Part 1 is scaled by length /
             // 27.6, so a length of 55.2 doubles it. Part 2 is placed at the far end.
-            float skewness = new Vector3(targetPosition.x - initialPosition.x, targetPosition.y - initialPosition.y + endHeight - startHeight, 0f).magnitude;
-            _spritePart1Transform.localScale = new Vector3(skewness / 27.6f, 1f, 1f);
-            _spritePart2Transform.localPosition = new Vector3(skewness, 0f, -0.1f);
+            float length = new Vector3(targetPosition.x - initialPosition.x, targetPosition.y - initialPosition.y + endHeight - startHeight, 0f).magnitude;
+            _spritePart1Transform.localScale = new Vector3(length / 27.6f, 1f, 1f);
+            _spritePart2Transform.localPosition = new Vector3(length, 0f, -0.1f);
             switch (_myCrystalTree.owner) {
                 case PlayerList.Player1:
                     _spritePart1SpriteRenderer.color = new Color32(51, 128, 128, 178);

@@ -75,11 +75,11 @@ namespace MultiplayerMode
         {
             _myPanelController.OpenPanel();
 
-            GameMaster _myGameMaster = GameObject.FindGameObjectWithTag("GameMaster").GetComponent<GameMaster>();
+            GameMaster gameMaster = GameObject.FindGameObjectWithTag("GameMaster").GetComponent<GameMaster>();
 
             // The hero index is looked up by this player's slot; myPlayerController has to be set
             // before this is called.
-            heroIconImage.sprite = _myGameMaster.heroIconSprites[_myGameMaster.heroIndices[myPlayerController.slot]];
+            heroIconImage.sprite = gameMaster.heroIconSprites[gameMaster.heroIndices[myPlayerController.slot]];
             heroIconImage.preserveAspect = true;
             heroIconImage.color = new Color(0, 0.5f, 0.5f);
             heroIconImage.type = Image.Type.Simple;

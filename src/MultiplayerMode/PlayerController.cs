@@ -137,9 +137,9 @@ namespace MultiplayerMode{
             }
         }
         public void ATargetCrystalTreeButtonIsClicked(int targetCrystalTreeIndex){
-            // Requires a tree to be selected. The extra 0.5 seconds on the game time is passed on
-            // with the command.
-            CmdChangeTargetCrystalTree(selectedCrystalTree.netId,targetCrystalTreeIndex,_gm.realGameTime+0.5f);
+            // Requires a tree to be selected. The change is scheduled CHANGE_TARGET_CRYSTAL_TREE_TIME_DELAY
+            // seconds ahead on the game time, passed on with the command.
+            CmdChangeTargetCrystalTree(selectedCrystalTree.netId,targetCrystalTreeIndex,_gm.realGameTime+CHANGE_TARGET_CRYSTAL_TREE_TIME_DELAY);
             _myUISFXManager.AButtonIsClicked();
         }
 
