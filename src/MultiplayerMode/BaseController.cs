@@ -215,7 +215,7 @@ public class BaseController : NetworkBehaviour
 
             summonPosition = new Vector3(summonPosition.x, summonPosition.y, summonPosition.y);
 
-            var hero = (GameObject)Instantiate(heroes[myHeroIndex], summonPosition, Quaternion.identity);
+            var hero = Instantiate(heroes[myHeroIndex], summonPosition, Quaternion.identity);
 
             hero.GetComponent<BaseHero>().SetUpSyncVarsForHero(myCrystalTrees[0].netId, (int)player, Random.Range(-10, 11));
 
@@ -252,7 +252,7 @@ public class BaseController : NetworkBehaviour
             return;
             }
 
-        GameObject portal = (GameObject)Instantiate(portals[portalIndex], portalSpawnPoint.transform.position, Quaternion.identity);
+        GameObject portal = Instantiate(portals[portalIndex], portalSpawnPoint.transform.position, Quaternion.identity);
         portal.GetComponent<BasePortal>().SetUpSyncVars(playerInt, portalSpawnPointNID);
         NetworkServer.Spawn(portal);
         }

@@ -186,7 +186,7 @@ namespace MultiplayerMode
 
     protected void UpdateHealthBar()
     {
-      this._healthBar.localScale = new Vector3((float)this._curHealth / (float)this._maxHealth, 1, 1);
+      this._healthBar.localScale = new Vector3((float)this._curHealth / this._maxHealth, 1, 1);
     }
 
     void Attack()

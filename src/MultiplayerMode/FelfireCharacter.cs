@@ -56,9 +56,7 @@ namespace MultiplayerMode
 		
 		public override bool OnSerialize(NetworkWriter writer, bool forceAll)
 		{
-			bool result = default(bool);
-			bool flag = base.OnSerialize(writer, forceAll);
-			return result || flag;
+			return base.OnSerialize(writer, forceAll);
 		}
 		
 		public override void OnDeserialize(NetworkReader reader, bool initialState)
