@@ -55,9 +55,9 @@ namespace SinglePlayerMode
 			List<int> portalIndicesList = new List<int>();
 			for (int i = 0; i < portalCount; i++)
 			{
-				int useless = Random.Range(0, tempPortalIndicesList.Count);
-				portalIndicesList.Add(tempPortalIndicesList[useless]);
-				tempPortalIndicesList.RemoveAt(useless);
+				int randomIndex = Random.Range(0, tempPortalIndicesList.Count);
+				portalIndicesList.Add(tempPortalIndicesList[randomIndex]);
+				tempPortalIndicesList.RemoveAt(randomIndex);
 			}
 			
 			this._portalIndices = portalIndicesList.ToArray();

@@ -1032,14 +1032,14 @@ namespace SinglePlayerMode {
 			}
 			// Read before the null check further down, so a null damageSource fails here rather
 			// than being skipped.
-			int _sqrDistanec = (int)((Vector2)(damageSource.transform.position - _myTransform.position)).sqrMagnitude;
+			int sqrMagnitude = (int)((Vector2)(damageSource.transform.position - _myTransform.position)).sqrMagnitude;
 			// Damage equal to the current health kills. The kill branch returns true without
 			// lowering health, so TakeDamage must zero it.
 			if(CurHealth > finalDamage) {
 				CurHealth -= finalDamage;
 				UpdateHealthBar();
 				//新需求，开发中期，如果有敌人，并且crystal还没死，伤害来源的range改变，我在移动模式下改变，在静止状态下我也可以呀，一方面静止状态下我自己可没知道，我需要发消息更新状态。我没发，所以要附加上。另一方面走两条路可以统一
-				if(damageSource != null && damageSource.tag == "MagicalGirl" && damageSource.GetComponent<BaseCharacter>().myState != CharacterState.Retreat && _sqrDistanec < MAX_MAINTARGET2_SQRMAGNITUDE) {
+				if(damageSource != null && damageSource.tag == "MagicalGirl" && damageSource.GetComponent<BaseCharacter>().myState != CharacterState.Retreat && sqrMagnitude < MAX_MAINTARGET2_SQRMAGNITUDE) {
 					if(myState == CharacterState.Idle) { //如果grandMaster被攻击时，完全停止工作的护卫
 						_mainTarget2 = damageSource;
 						if(_superviser  != null) {

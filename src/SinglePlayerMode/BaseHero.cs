@@ -392,7 +392,7 @@ namespace SinglePlayerMode {
             // Health regeneration was cancelled on retreat, so it is restarted here.
             InvokeRepeating("HealthRegeneration", StaticVariables.healthRegenerationRate, StaticVariables.healthRegenerationRate);
 
-            _nextFlip = _gm.realGameTime + 5f;
+            _nextFlip = _gm.realGameTime + FLIP_FREQUENCY;
 
             myState = CharacterState.Idle;
             GetIntoMoveState();

@@ -205,9 +205,9 @@ namespace SinglePlayerMode
                 {
                     // Spawns 10% of the way from portal toward the tree.
                     Vector3 tempPosition = Vector3.Lerp(_myTransform.position, _myCrystalTreeTransform.position, 0.1f);
-                    GameObject tempBluePrint = Instantiate(magicalGirl, tempPosition, Quaternion.identity); //Initial position is the portal
+                    GameObject magicalGirlGO = Instantiate(magicalGirl, tempPosition, Quaternion.identity); //Initial position is the portal
 
-                    tempBluePrint.GetComponent<BaseCharacter>().SetUpSyncVars(_myCrystalTreeScript, (int)_owner, Random.Range(-10, 11), _myLevel, _summonRate);
+                    magicalGirlGO.GetComponent<BaseCharacter>().SetUpSyncVars(_myCrystalTreeScript, (int)_owner, Random.Range(-10, 11), _myLevel, _summonRate);
                     RpcPlayCharacterSpawnClip();               
                 }
 
@@ -244,17 +244,17 @@ namespace SinglePlayerMode
 
         }
         /// <summary>
-        /// Runs 0.5 s, blending from the start values to the end values; the last frame may stop
-        /// just before the exact end values.
+        /// Runs TIME_DELAY seconds, blending from the start values to the end values; the last frame
+        /// may stop just before the exact end values.
         /// </summary>
         protected IEnumerator ChangePortalSprite(float endX, float startX, Color endColor, Color startColor)
         {
-            float tempTimer = 0.5f;
+            float tempTimer = TIME_DELAY;
             while (tempTimer > 0.0f)
             {
-                _mySpritesTransform.localScale = new Vector3(Mathf.Lerp(endX, startX, tempTimer / 0.5f), 1, 1);
-                _myInnerVortexSpriteRenderer.color = Color.Lerp(endColor, startColor, tempTimer / 0.5f);
-                _myOuterVortexSpriteRenderer.color = Color.Lerp(endColor, startColor, tempTimer / 0.5f);
+                _mySpritesTransform.localScale = new Vector3(Mathf.Lerp(endX, startX, tempTimer / TIME_DELAY), 1, 1);
+                _myInnerVortexSpriteRenderer.color = Color.Lerp(endColor, startColor, tempTimer / TIME_DELAY);
+                _myOuterVortexSpriteRenderer.color = Color.Lerp(endColor, startColor, tempTimer / TIME_DELAY);
 
                 tempTimer -= Time.deltaTime;
                 yield return null;
