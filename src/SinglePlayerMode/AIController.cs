@@ -305,7 +305,7 @@ namespace SinglePlayerMode
 		/// </summary>
 		protected void ComputePortalOpenRate()
 		{
-			_portalOpenRate =  (float)(this._totalAvailablePortalSpawnPoints)
+			_portalOpenRate =  this._totalAvailablePortalSpawnPoints
 				/ (this._totalAvailablePortalSpawnPoints + this._totalPortalsThatCanBeUpgraded * 5f + 1f);
 		}
 		

@@ -832,7 +832,7 @@ namespace SinglePlayerMode {
 		/// <summary> Update the health bar length based on the current/max health.</summary>
 		protected virtual void UpdateHealthBar() {
 			// A maxHealth of 0 divides to NaN here.
-			_healthBar.localScale = new Vector3((float)_curHealth / (float)_maxHealth, 1, 1);
+			_healthBar.localScale = new Vector3((float)_curHealth / _maxHealth, 1, 1);
 		}
 
 		/// <summary> Setups the defense pencentage. - - defense mechanism is defined by DotA.</summary>

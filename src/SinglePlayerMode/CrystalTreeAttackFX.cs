@@ -73,24 +73,24 @@ namespace SinglePlayerMode
 			// Each owner gets its own tint at the same alpha; an unlisted owner gets grey.
 			switch (_myCrystalTree.owner) {
 			case PlayerList.Player1:
-				_spritePart1SpriteRenderer.color = new Color32((byte)51, (byte)128, (byte)128, (byte)178);
-				_spritePart2SpriteRenderer.color = new Color32((byte)51, (byte)128, (byte)128, (byte)178);
+				_spritePart1SpriteRenderer.color = new Color32(51, 128, 128, 178);
+				_spritePart2SpriteRenderer.color = new Color32(51, 128, 128, 178);
 				break;
 			case PlayerList.Player2:
-				_spritePart1SpriteRenderer.color = new Color32((byte)204, (byte)128, (byte)128, (byte)178);
-				_spritePart2SpriteRenderer.color = new Color32((byte)204, (byte)128, (byte)128, (byte)178);
+				_spritePart1SpriteRenderer.color = new Color32(204, 128, 128, 178);
+				_spritePart2SpriteRenderer.color = new Color32(204, 128, 128, 178);
 				break;
 			case PlayerList.Player3:
-				_spritePart1SpriteRenderer.color = new Color32((byte)76, (byte)128, (byte)128, (byte)178);
-				_spritePart2SpriteRenderer.color = new Color32((byte)76, (byte)128, (byte)128, (byte)178);
+				_spritePart1SpriteRenderer.color = new Color32(76, 128, 128, 178);
+				_spritePart2SpriteRenderer.color = new Color32(76, 128, 128, 178);
 				break;
 			case PlayerList.Player4:
-				_spritePart1SpriteRenderer.color = new Color32((byte)178, (byte)128, (byte)128, (byte)178);
-				_spritePart2SpriteRenderer.color = new Color32((byte)178, (byte)128, (byte)128, (byte)178);
+				_spritePart1SpriteRenderer.color = new Color32(178, 128, 128, 178);
+				_spritePart2SpriteRenderer.color = new Color32(178, 128, 128, 178);
 				break;
 			default:
-				_spritePart1SpriteRenderer.color = new Color32((byte)128, (byte)128, (byte)128, (byte)178);
-				_spritePart2SpriteRenderer.color = new Color32((byte)128, (byte)128, (byte)128, (byte)178);
+				_spritePart1SpriteRenderer.color = new Color32(128, 128, 128, 178);
+				_spritePart2SpriteRenderer.color = new Color32(128, 128, 128, 178);
 				break;
 			}
 

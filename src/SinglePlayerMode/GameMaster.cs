@@ -794,8 +794,8 @@ namespace SinglePlayerMode
 
         void InstantiateControllers()
         {
-            baseControllers[0] = (BaseController)Instantiate(playerControllerPrefab, Vector3.zero, Quaternion.identity);
-            baseControllers[1] = (BaseController)Instantiate(AIControllerPrefab, Vector3.zero, Quaternion.identity);
+            baseControllers[0] = Instantiate(playerControllerPrefab, Vector3.zero, Quaternion.identity);
+            baseControllers[1] = Instantiate(AIControllerPrefab, Vector3.zero, Quaternion.identity);
         }
 
         int GetPlayerStartMagicalCrystal()

@@ -53,25 +53,25 @@ namespace SinglePlayerMode
                 case PlayerList.Player1:
                     for (int i = 0, maxLength = crystalTreeButtonGameObjectsArray.Length; i < maxLength;i++)
                     {
-                        crystalTreeButtonGameObjectsArray[i].GetComponentInChildren<Image>().color = (Color32)new Color32(255, 106, 138, 150);
+                        crystalTreeButtonGameObjectsArray[i].GetComponentInChildren<Image>().color = new Color32(255, 106, 138, 150);
                     }                    
                     break;
                 case PlayerList.Player2:
                     for (int i = 0, maxLength = crystalTreeButtonGameObjectsArray.Length; i < maxLength; i++)
                     {
-                        crystalTreeButtonGameObjectsArray[i].GetComponentInChildren<Image>().color = (Color32)new Color32(76, 188, 255, 150);
+                        crystalTreeButtonGameObjectsArray[i].GetComponentInChildren<Image>().color = new Color32(76, 188, 255, 150);
                     }
                     break;
                 case PlayerList.Player3:
                     for (int i = 0, maxLength = crystalTreeButtonGameObjectsArray.Length; i < maxLength; i++)
                     {
-                        crystalTreeButtonGameObjectsArray[i].GetComponentInChildren<Image>().color = (Color32)new Color32(255, 167, 71, 150);
+                        crystalTreeButtonGameObjectsArray[i].GetComponentInChildren<Image>().color = new Color32(255, 167, 71, 150);
                     }
                     break;
                 case PlayerList.Player4:
                     for (int i = 0, maxLength = crystalTreeButtonGameObjectsArray.Length; i < maxLength; i++)
                     {
-                        crystalTreeButtonGameObjectsArray[i].GetComponentInChildren<Image>().color = (Color32)new Color32(56, 246, 217, 150);
+                        crystalTreeButtonGameObjectsArray[i].GetComponentInChildren<Image>().color = new Color32(56, 246, 217, 150);
                     }
                     break;
                 default:

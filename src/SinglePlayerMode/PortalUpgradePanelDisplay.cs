@@ -189,7 +189,7 @@ namespace SinglePlayerMode
                 // colour comes back on unlock.
                 if (!_isInUpgradeCoolDown)
                 {
-                    _myUpgradeButtonText.color = (Color32)new Color32(250, 124, 113, 255);
+                    _myUpgradeButtonText.color = new Color32(250, 124, 113, 255);
                 }
             }
             else
@@ -197,7 +197,7 @@ namespace SinglePlayerMode
                 _myUpgradeButton.interactable = true;
                 if (!_isInUpgradeCoolDown)
                 {
-                    _myUpgradeButtonText.color = (Color32)new Color32(255, 252, 155, 255);
+                    _myUpgradeButtonText.color = new Color32(255, 252, 155, 255);
                 }
             }
         }
@@ -216,8 +216,8 @@ namespace SinglePlayerMode
         {
             _myPortalUpgradeButtonPanelCanvasGroup.interactable = false;
             _isInUpgradeCoolDown = true;
-            _myUpgradeButtonText.color = (Color32)new Color32(180, 180, 180, 255);
-            _mySellButtonText.color = (Color32)new Color32(180, 180, 180, 255);
+            _myUpgradeButtonText.color = new Color32(180, 180, 180, 255);
+            _mySellButtonText.color = new Color32(180, 180, 180, 255);
         }
 
         private void SetbuttonsBackToInteractable()
@@ -225,7 +225,7 @@ namespace SinglePlayerMode
             _myPortalUpgradeButtonPanelCanvasGroup.interactable = true;
             _isInUpgradeCoolDown = false;
             UpdatePortalUpgradeButtonPanel();
-            _mySellButtonText.color = (Color32)new Color32(143, 235, 146, 255);
+            _mySellButtonText.color = new Color32(143, 235, 146, 255);
         }
     }
 }
