@@ -290,11 +290,11 @@ public class EncyclopediaPanelDisplay : MonoBehaviour
 	{
 		// Same scheme for characters, for example character 7 gives
 		// "EncyclopediaPanelDisplay_507".
-		string heroUnlockRequirement = _myLanguageManager.GetString("EncyclopediaPanelDisplay_5" + characterIndex.ToString("D2"));
+		string characterUnlockRequirement = _myLanguageManager.GetString("EncyclopediaPanelDisplay_5" + characterIndex.ToString("D2"));
 
 		ModalPanelDetails encyclopediaConfirmationModalPanelDetails = new ModalPanelDetails();
 		
-		encyclopediaConfirmationModalPanelDetails.question = heroUnlockRequirement;
+		encyclopediaConfirmationModalPanelDetails.question = characterUnlockRequirement;
 		
 		encyclopediaConfirmationModalPanelDetails.confirmAction += CloseModalPanel;
 
@@ -387,7 +387,7 @@ public class EncyclopediaPanelDisplay : MonoBehaviour
 				totalUpgradeCost,
 				currentPlayerProfile.moonlightStone);
 			// Applies five levels in one step, the same count whose costs were summed above.
-			randomWeightsUpgradeConfirmationModalPanelDetails.confirmAction += delegate { UpgradeHeroRandomWeight(5); };
+			randomWeightsUpgradeConfirmationModalPanelDetails.confirmAction += delegate { UpgradeHeroRandomWeight(QUICK_UPGRADE_LEVELS); };
 			randomWeightsUpgradeConfirmationModalPanelDetails.cancelAction += CloseModalPanel;
 			randomWeightsUpgradeConfirmationModalPanelDetails.sprite = moonlightStoneSprite;
 			randomWeightsUpgradeConfirmationModalPanelDetails.spriteSize = new Vector2(240, 240);

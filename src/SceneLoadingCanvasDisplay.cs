@@ -72,9 +72,8 @@ public class SceneLoadingCanvasDisplay : MonoBehaviour
 	/// </summary>
 	public void DelayedFadeOut ()
 	{
-		// The 0.8 second delay matches the default fadeInDuration, letting the fade-in finish
-		// before the fade-out starts.
-		Invoke ("FadeOut", 0.8f);
+		// Waits fadeInDuration, letting the fade-in finish before the fade-out starts.
+		Invoke ("FadeOut", fadeInDuration);
 	}
 	
 	/// Shows the loading screen at the beginning of a scene change.

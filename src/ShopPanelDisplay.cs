@@ -165,19 +165,19 @@ public class ShopPanelDisplay : MonoBehaviour {
 		commodityTextsArray [0].priceText.text = _myLanguageManager.GetString("ShopPanelDisplay_003");
 
 		commodityTextsArray [1].nameText.text = _myLanguageManager.GetString("ShopPanelDisplay_011");
-		commodityTextsArray [1].descriptionText.text = string.Format(_myLanguageManager.GetString("ShopPanelDisplay_101"), 6000.ToString());
+		commodityTextsArray [1].descriptionText.text = string.Format(_myLanguageManager.GetString("ShopPanelDisplay_101"), ShopData.MOONLIGHT_STONE_AMOUNT_TIER_1.ToString());
 		commodityTextsArray [1].priceText.text = _myLanguageManager.GetString("ShopPanelDisplay_013");
 
 		commodityTextsArray [2].nameText.text = _myLanguageManager.GetString("ShopPanelDisplay_021");
-		commodityTextsArray [2].descriptionText.text = string.Format(_myLanguageManager.GetString("ShopPanelDisplay_101"), 32000.ToString());
+		commodityTextsArray [2].descriptionText.text = string.Format(_myLanguageManager.GetString("ShopPanelDisplay_101"), ShopData.MOONLIGHT_STONE_AMOUNT_TIER_2.ToString());
 		commodityTextsArray [2].priceText.text = _myLanguageManager.GetString("ShopPanelDisplay_023");
 
 		commodityTextsArray [3].nameText.text = _myLanguageManager.GetString("ShopPanelDisplay_031");
-		commodityTextsArray [3].descriptionText.text = string.Format(_myLanguageManager.GetString("ShopPanelDisplay_101"), 74000.ToString());
+		commodityTextsArray [3].descriptionText.text = string.Format(_myLanguageManager.GetString("ShopPanelDisplay_101"), ShopData.MOONLIGHT_STONE_AMOUNT_TIER_3.ToString());
 		commodityTextsArray [3].priceText.text = _myLanguageManager.GetString("ShopPanelDisplay_033");
 
 		commodityTextsArray [4].nameText.text = _myLanguageManager.GetString("ShopPanelDisplay_041");
-		commodityTextsArray [4].descriptionText.text = string.Format(_myLanguageManager.GetString("ShopPanelDisplay_101"), 150000.ToString());
+		commodityTextsArray [4].descriptionText.text = string.Format(_myLanguageManager.GetString("ShopPanelDisplay_101"), ShopData.MOONLIGHT_STONE_AMOUNT_TIER_4.ToString());
 		commodityTextsArray [4].priceText.text = _myLanguageManager.GetString("ShopPanelDisplay_043");
 
 		commodityTextsArray [5].nameText.text = _myLanguageManager.GetString("ShopPanelDisplay_102") + _myLanguageManager.GetString("HeroData_4_Name");
