@@ -130,10 +130,10 @@ public class LanguageData
 
         XmlSerializer serializer = new XmlSerializer(typeof(LanguageData));
         StringReader reader = new StringReader(dataAsset.text);
-        LanguageData deserializedGameData = serializer.Deserialize(reader) as LanguageData;
+        LanguageData deserializedLanguageData = serializer.Deserialize(reader) as LanguageData;
         reader.Close();
 
-        return deserializedGameData;
+        return deserializedLanguageData;
     }
 }
 

@@ -186,24 +186,24 @@ public class NorvinixNetworkDiscovery : MonoBehaviour
 	public void OnReceivedBroadcast (string fromAddress, string data)
 	{
 		// Format of received broadcast: mapIndex:playerName:numberInLobby/maxNumber
-		string[] array1 = data.Split (':');
-		if (array1.Length != 3) {
+		string[] messageParts = data.Split (':');
+		if (messageParts.Length != 3) {
 			Debug.LogError ("Wrong received message from broadcast.");
 			return;
 		}
 
 		int mapIndex;
-		if (!int.TryParse (array1 [0], out mapIndex) || mapIndex < 0) {
+		if (!int.TryParse (messageParts [0], out mapIndex) || mapIndex < 0) {
 			Debug.LogError ("Wrong received message from broadcast.");
 			return;
 		}
 
-		string[] array2 = array1 [2].Split ('/');
+		string[] lobbyCountParts = messageParts [2].Split ('/');
 		int playersInLobby;
 		int maxPlayers;
-		if (array2.Length != 2
-		    || !int.TryParse (array2 [0], out playersInLobby)
-		    || !int.TryParse (array2 [1], out maxPlayers)
+		if (lobbyCountParts.Length != 2
+		    || !int.TryParse (lobbyCountParts [0], out playersInLobby)
+		    || !int.TryParse (lobbyCountParts [1], out maxPlayers)
 		    || playersInLobby < 0
 		    || maxPlayers < 0) {
 			Debug.LogError ("Wrong received message from broadcast.");
@@ -213,8 +213,8 @@ public class NorvinixNetworkDiscovery : MonoBehaviour
 		HostInfo newHostInfo = new HostInfo {
 			ipAddress = fromAddress,
 			mapIndex = mapIndex,
-			hostPlayerName = array1 [1],
-			playerNumberString = array1 [2]
+			hostPlayerName = messageParts [1],
+			playerNumberString = messageParts [2]
 		};
 
 		_isExistingHost = false;

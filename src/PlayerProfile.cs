@@ -159,14 +159,14 @@ public class PlayerProfile
 
 	public void UpdateHeroesAndCharactersUnlock ()
 	{
-		int _heroLevel = ChallengeModeManager.singleton.difficultyLevel;
+		int _difficultyLevel = ChallengeModeManager.singleton.difficultyLevel;
 		bool _updated = false;
-		if (_heroLevel >= 4) {
+		if (_difficultyLevel >= 4) {
 			if (UnlockAHero (2)) {
 				_updated = true;
 			}
 		}
-		if (_heroLevel >= 19) {
+		if (_difficultyLevel >= 19) {
 			if (UnlockAHero (3)) {
 				_updated = true;
 			}
@@ -261,7 +261,7 @@ public class PlayerProfile
 		if (_multiplayerLosses + _multiplayerWins == 0) {
 			_multiplayerWinRate = -1.0f;
 		} else {
-			_multiplayerWinRate = (float)_multiplayerWins / (float)(_multiplayerLosses + _multiplayerWins);
+			_multiplayerWinRate = (float)_multiplayerWins / (_multiplayerLosses + _multiplayerWins);
 		}
 	}
 
